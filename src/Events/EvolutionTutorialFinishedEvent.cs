@@ -1,0 +1,10 @@
+using UnityEngine;
+using Zaltanix.Messaging;
+
+namespace Zaltanix.IdleMarket.Events
+{
+    //lanzado al finizar el tutorial del evolution
+    public class EvolutionTutorialFinishedEvent : IMessageBusEvent
+    {
+    }
+}

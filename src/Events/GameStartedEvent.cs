@@ -1,0 +1,10 @@
+using UnityEngine;
+using Zaltanix.Messaging;
+
+namespace Zaltanix.IdleMarket.Events
+{
+    //lanzado al comenzar la partida
+    public class GameStartedEvent : IMessageBusEvent
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using Zaltanix.Messaging;
+
+namespace Zaltanix.IdleMarket.Events
+{
+    //lanzado al comprar en el shop
+    public class PeopleBuyTicketEvent: IMessageBusEvent
+    {
+    }
+}

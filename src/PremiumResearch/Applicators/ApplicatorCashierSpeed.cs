@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace Zaltanix.IdleMarket.PremiumResearch.Applicators
+{
+	public class ApplicatorCashierSpeed : ApplicatorBase
+	{
+		public override void Apply(PremiumResearchDynamicModel dynamicModel, PremiumResearchStaticModel staticModel)
+		{
+			// Adds per level: level 3 at 0.1 per level gives 1.3.
+			base._model.cashierSpeedMutliplier = 1f + (float)dynamicModel.level * staticModel.bonus_per_level;
+		}
+	}
+}

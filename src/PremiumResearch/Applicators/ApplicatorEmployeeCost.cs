@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace Zaltanix.IdleMarket.PremiumResearch.Applicators
+{
+	public class ApplicatorEmployeeCost : ApplicatorBase
+	{
+		public override void Apply(PremiumResearchDynamicModel dynamicModel, PremiumResearchStaticModel staticModel)
+		{
+			// Subtracts per level: level 10 at 0.05 per level gives 0.5.
+			base._model.employeeCostMultiplier = 1f - (float)dynamicModel.level * staticModel.bonus_per_level;
+		}
+	}
+}

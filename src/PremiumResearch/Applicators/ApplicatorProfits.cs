@@ -1,0 +1,11 @@
+namespace Zaltanix.IdleMarket.PremiumResearch.Applicators
+{
+	public class ApplicatorProfits : ApplicatorBase
+	{
+		public override void Apply(PremiumResearchDynamicModel dynamicModel, PremiumResearchStaticModel staticModel)
+		{
+			// Adds per level: level 10 at 0.1 per level gives 2.
+			base._model.profitsMultiplier = 1f + (float)dynamicModel.level * staticModel.bonus_per_level;
+		}
+	}
+}

@@ -1,0 +1,11 @@
+namespace Zaltanix.IdleMarket.PremiumResearch.Applicators
+{
+	public class ApplicatorQualitySeal : ApplicatorBase
+	{
+		public override void Apply(PremiumResearchDynamicModel dynamicModel, PremiumResearchStaticModel staticModel)
+		{
+			// Level and bonus are ignored; applying at any level sets the flag.
+			base._model.qualitySeal = true;
+		}
+	}
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace Zaltanix.IdleMarket.PremiumResearch.Applicators
+{
+	public class ApplicatorSalaryCost : ApplicatorBase
+	{
+		public override void Apply(PremiumResearchDynamicModel dynamicModel, PremiumResearchStaticModel staticModel)
+		{
+			// Stored as a factor, not an amount: level 4 at 0.05 gives 0.8.
+			base._model.salaryReduction = 1f - (float)dynamicModel.level * staticModel.bonus_per_level;
+		}
+	}
+}
