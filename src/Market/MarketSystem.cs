@@ -679,7 +679,6 @@ namespace Zaltanix.IdleMarket.Market
 
             Vector3 worldPosition = PeopleSystem.GetWorldPosition(peopleId);
             VisualFeedback.ShowMoneyFeedback(moneyValue, worldPosition, 3f);
-            AddToStatistic("REACH_MONEY", moneyValue);
         }
 
         public void AddMoneyAmount(double money)
@@ -744,7 +743,7 @@ namespace Zaltanix.IdleMarket.Market
             controller.EnterParking();
         }
 
-        public void RefreshDecorations(Action onCompleted)
+        public void RefreshDecorations(Action onCompleted = null)
         {
             StartCoroutine(_view.RefreshDecorations(onCompleted));
         }
@@ -1492,7 +1491,7 @@ namespace Zaltanix.IdleMarket.Market
             _questController.RefreshActiveQuestsProgress();
         }
 
-        public double GetStatistic(string statName, double defaultValue)
+        public double GetStatistic(string statName, double defaultValue = 0)
         {
             if (_model.statistics.ContainsKey(statName))
             {

@@ -4,9 +4,6 @@ using UnityEngine;
 using Zenject;
 using UnityEngine.SceneManagement;
 
-using Zaltanix.IdleMarket.UI.Menu;
-using Zaltanix.IdleMarket.Clients;
-using Zaltanix.IdleMarket.Items;
 using Zaltanix.IdleMarket.Cars;
 using Zaltanix.IdleMarket.Tutorial;
 using Zaltanix.IdleMarket.Model;
@@ -14,9 +11,6 @@ using System;
 using Zaltanix.IdleMarket.Utils;
 using Zaltanix.IdleMarket.UI;
 using Zaltanix.IdleMarket.Parking.MoneyVans;
-using Zaltanix.IdleMarket.Cars.CarSystem;
-using Zaltanix.IdleMarket.ThemePark;
-using Zaltanix.IdleMarket.ThemePark.Fernandino;
 using Zaltanix.IdleMarket.PremiumResearch;
 
 namespace Zaltanix.IdleMarket.Market

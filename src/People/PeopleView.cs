@@ -4,7 +4,6 @@ using DG.Tweening;
 using UnityEngine;
 using Zenject;
 using Sirenix.OdinInspector;
-using UnityEngine.AI;
 using Zaltanix.UnitWalk;
 using Zaltanix.Core.Game.Audio;
 using Zaltanix.Core.Analytics;

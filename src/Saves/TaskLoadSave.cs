@@ -1,6 +1,5 @@
 using Zaltanix.IdleMarket.Model;
 using zaltanix.kernel;
-using Zaltanix.Kernel;
 using zaltanix.taskmanager;
 using UnityEngine;
 using Zenject;

@@ -1,7 +1,6 @@
 using System;
 using zaltanix.coreserver.calls.gachas;
 using zaltanix.corebase.user;
-using zaltanix.ui.sound;
 using Zaltanix.IdleMarket.Market;
 using Zaltanix.IdleMarket.Model;
 using Zaltanix.IdleMarket.Utils;

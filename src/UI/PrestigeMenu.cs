@@ -1,6 +1,4 @@
-using Zaltanix.Core.Utils;
 using Zaltanix.IdleMarket.Market;
-using Zaltanix.IdleMarket.Roulette;
 using Zaltanix.IdleMarket.UI.Popups;
 using Zaltanix.IdleMarket.Utils;
 using DG.Tweening;

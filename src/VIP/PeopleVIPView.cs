@@ -1,7 +1,6 @@
 using Zaltanix.IdleMarket.People;
 using UnityEngine;
 using DG.Tweening;
-using Zaltanix.IdleMarket.Feedback;
 
 namespace Zaltanix.IdleMarket.VIP
 {

@@ -102,7 +102,7 @@ namespace Zaltanix.IdleMarket.VIP
                 {
                     PeopleModel peopleModel = passenger.GetModel();
 
-                    if (peopleModel.reward != PeopleModel.RewardType.Money || peopleModel.reward != PeopleModel.RewardType.MoneyFromMissingGems)
+                    if (peopleModel.reward == PeopleModel.RewardType.Money || peopleModel.reward == PeopleModel.RewardType.MoneyFromMissingGems)
                         multiplier += peopleModel.rewardVIPMoneyMultiplier;
                 }
 

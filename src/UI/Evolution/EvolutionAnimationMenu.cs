@@ -1,4 +1,3 @@
-using Zaltanix.IdleMarket.Infraestructure;
 using DG.Tweening;
 using TMPro;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using Zaltanix.Core.Game.AssetsProviders;
 using Zaltanix.IdleMarket.Market;
-using Zaltanix.IdleMarket.Progress;
 using Zaltanix.IdleMarket.UI.Pagination;
 using DG.Tweening;
 using TMPro;

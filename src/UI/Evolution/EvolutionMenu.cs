@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using Zaltanix.Core.Game.AssetsProviders;
-using Zaltanix.IdleMarket.Clicker;
-using Zaltanix.IdleMarket.Infraestructure;
 using Zaltanix.IdleMarket.Market;
 using DG.Tweening;
 using UnityEngine;

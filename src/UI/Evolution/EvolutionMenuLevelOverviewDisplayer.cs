@@ -1,16 +1,9 @@
 using System;
 using Zaltanix.Core.Game.AssetsProviders;
-using Zaltanix.IdleMarket.CustomAssets;
-using Zaltanix.IdleMarket.Experience;
-using Zaltanix.IdleMarket.Infraestructure;
 using Zaltanix.IdleMarket.Market;
-using Zaltanix.IdleMarket.Market.Shop;
-using Zaltanix.IdleMarket.Predictions;
-using Zaltanix.IdleMarket.Shared;
 using Zaltanix.IdleMarket.UI.Buttons;
 using Zaltanix.IdleMarket.UI.Widgets;
 using Zaltanix.Messaging;
-using Zaltanix.Utils.monetizers;
 using DG.Tweening;
 using zaltanix.coreserver.controllers;
 using TMPro;

@@ -1,5 +1,4 @@
 using Zaltanix.Core.Game.AssetsProviders;
-using Zaltanix.IdleMarket.Infraestructure;
 using Zaltanix.IdleMarket.Market;
 using Zaltanix.IdleMarket.UI.Factories;
 using Zaltanix.IdleMarket.Utils;

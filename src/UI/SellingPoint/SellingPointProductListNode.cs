@@ -45,6 +45,7 @@ namespace Zaltanix.IdleMarket.UI.SellingPoint
             }
             else
             {
+                _multiplierLabel.transform.parent.GetComponentInChildren<Image>().enabled = true;
                 _multiplierLabel.text = "+" + multiplerValue + "%";
             }
             

@@ -3,7 +3,6 @@ using Zaltanix.Core.Game.Utils;
 using Zaltanix.IdleMarket.PremiumResearch;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 using Zenject;
 

@@ -2,11 +2,9 @@ using System;
 using Zaltanix.Core.Game.AssetsProviders;
 using Zaltanix.Core.Game.Utils;
 using Zaltanix.IdleMarket.Model;
-using Zaltanix.IdleMarket.Model.Inventory;
 using Zaltanix.IdleMarket.PremiumResearch;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 using Zenject;
 

@@ -1,0 +1,115 @@
+// Stand-in for zaltanix.coreserver.calls: server calls, their factories and the delivery of replies.
+using System;
+using System.Collections.Generic;
+using Newtonsoft.Json;
+using UnityEngine;
+using Zenject;
+
+namespace zaltanix.coreserver.calls
+{
+    /// <summary>
+    /// A request to the game server: a command and string parameters. The JSON reply is populated
+    /// into the call before the success callback runs.
+    /// </summary>
+    public abstract class CallBase
+    {
+        private readonly Dictionary<string, string> _parameters = new Dictionary<string, string>();
+
+        protected string command;
+
+        /// <summary>
+        /// Code of the last failure (see zaltanix.ErrorCodes); 0 after a success.
+        /// </summary>
+        [JsonIgnore] public int errorCode;
+
+        protected void AddParameter(string name, string value)
+        {
+            _parameters[name] = value;
+        }
+
+        /// <summary>
+        /// Sends the call; the reply is delivered on the next Engine tick, in sending order.
+        /// </summary>
+        public void Call(Action<CallBase> onSuccess, Action<CallBase> onError)
+        {
+            ServerConnection.Send(this, onSuccess, onError);
+        }
+
+        internal void Deliver(GameServer server, Action<CallBase> onSuccess, Action<CallBase> onError)
+        {
+            var reply = server.Handle(command, _parameters, out errorCode);
+            if (errorCode != 0)
+            {
+                onError?.Invoke(this);
+                return;
+            }
+
+            JsonConvert.PopulateObject(reply, this);
+            onSuccess?.Invoke(this);
+        }
+    }
+
+    /// <summary>
+    /// Zenject factory of one call type: each call is created and injected by the container.
+    /// </summary>
+    public class CallCreator<T> where T : CallBase
+    {
+        [Inject] private DiContainer _container;
+
+        public T Create()
+        {
+            return _container.Instantiate<T>();
+        }
+    }
+
+    /// <summary>
+    /// Creates injected calls of any type.
+    /// </summary>
+    public class CallFactory
+    {
+        [Inject] private DiContainer _container;
+
+        public T Create<T>() where T : CallBase
+        {
+            return _container.Instantiate<T>();
+        }
+    }
+
+    /// <summary>
+    /// Queues sent calls and answers them from GameServer.Default when the engine ticks.
+    /// </summary>
+    internal static class ServerConnection
+    {
+        private static readonly Queue<(CallBase call, Action<CallBase> ok, Action<CallBase> fail)> _pending =
+            new Queue<(CallBase, Action<CallBase>, Action<CallBase>)>();
+
+        public static void Send(CallBase call, Action<CallBase> onSuccess, Action<CallBase> onError)
+        {
+            _pending.Enqueue((call, onSuccess, onError));
+            Engine.Ticked -= Flush;
+            Engine.Ticked += Flush;
+        }
+
+        private static void Flush(float deltaTime)
+        {
+            Engine.Ticked -= Flush;
+            // Calls sent from a callback wait for the next tick.
+            var count = _pending.Count;
+            try
+            {
+                for (var i = 0; i < count; i++)
+                {
+                    var (call, ok, fail) = _pending.Dequeue();
+                    call.Deliver(GameServer.Default, ok, fail);
+                }
+            }
+            finally
+            {
+                if (_pending.Count > 0)
+                {
+                    Engine.Ticked += Flush;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,58 @@
+// Stand-in for zaltanix.coreserver.controllers: the server clock (wall clock plus a settable offset).
+using System;
+using UnityEngine;
+using Zaltanix.Messaging;
+
+namespace zaltanix.coreserver.controllers
+{
+    /// <summary>
+    /// Server time in Unix seconds. Sends SecondElapsedEvent on the bus each time the second
+    /// changes, checked every engine tick.
+    /// </summary>
+    public class ServerTimeController
+    {
+        /// <summary>
+        /// Sent when the server second changes.
+        /// </summary>
+        public class SecondElapsedEvent : IMessageBusEvent
+        {
+            public int timestamp;
+        }
+
+        /// <summary>
+        /// Seconds added to the wall clock; starts from env var IDLEMARKET_TIME_OFFSET.
+        /// </summary>
+        public static double OffsetSeconds =
+            double.TryParse(Environment.GetEnvironmentVariable("IDLEMARKET_TIME_OFFSET"),
+                System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture,
+                out var offset) ? offset : 0;
+
+        public static DateTime UtcNow => DateTime.UtcNow.AddSeconds(OffsetSeconds);
+
+        public static int Timestamp => (int)new DateTimeOffset(UtcNow).ToUnixTimeSeconds();
+
+        private readonly IMessageBus _messageBus;
+        private int _lastTimestamp;
+
+        public ServerTimeController(IMessageBus messageBus)
+        {
+            _messageBus = messageBus;
+            _lastTimestamp = Timestamp;
+            Engine.Ticked += OnTicked;
+        }
+
+        public int GetServerTimestamp()
+        {
+            return Timestamp;
+        }
+
+        private void OnTicked(float deltaTime)
+        {
+            var now = Timestamp;
+            if (now == _lastTimestamp)
+                return;
+            _lastTimestamp = now;
+            _messageBus.Notify(new SecondElapsedEvent { timestamp = now });
+        }
+    }
+}

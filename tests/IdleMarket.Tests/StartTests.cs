@@ -1,0 +1,50 @@
+using Xunit;
+using zaltanix.coreserver.controllers;
+using Zaltanix.IdleMarket.Model;
+
+namespace IdleMarket.Tests
+{
+    public class StartTests : GameTest
+    {
+        [Fact]
+        public void StartRunsInitAndTicksTheMarket()
+        {
+            Host.Start();
+
+            Assert.True(Host.Started);
+            Assert.True(Host.Gameplay.IsRunning);
+            Assert.Equal(1, Host.Model.zones["PARKING"].level);
+            float before = UnityEngine.Time.time;
+            Host.Advance(2f);
+            Assert.True(UnityEngine.Time.time >= before + 2f);
+        }
+
+        [Fact]
+        public void PauseButtonStopsAndResumesTheGame()
+        {
+            Host.Start();
+
+            Assert.True(Host.Press("pauseButton"));
+            Assert.False(Host.Gameplay.IsRunning);
+            Assert.True(Host.Press("pauseButton"));
+            Assert.True(Host.Gameplay.IsRunning);
+        }
+
+        [Fact]
+        public void VideoPowerUpExtendsItsEndAndStopsAtTheCap()
+        {
+            Host.Start();
+            int now = Host.Container.Resolve<ServerTimeController>().GetServerTimestamp();
+
+            Host.Gameplay.AddVideoPowerUp();
+            int duration = MarketConfigurationStaticModel.videoPowerUpDuration;
+            Assert.InRange(Host.Model.finishVideoPowerUpTimestamp, now + duration, now + duration + 1);
+            for (int i = 0; i < 10; i++)
+            {
+                Host.Gameplay.AddVideoPowerUp();
+            }
+            int cap = MarketConfigurationStaticModel.maxVideoPowerUpDuration;
+            Assert.InRange(Host.Model.finishVideoPowerUpTimestamp, now + cap, now + cap + 1);
+        }
+    }
+}
