@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -39,7 +40,7 @@ namespace IdleMarket.Example
     /// "Market - Game" scene's objects in their plainest form, runs the scene's installers as a
     /// SceneContext would, starts the kernel and ticks frames. Art is left blank.
     /// </summary>
-    public class GameHost
+    public partial class GameHost
     {
         public const string GameScene = "Market - Game";
         public const float FrameTime = 1f / 30f;
@@ -53,6 +54,8 @@ namespace IdleMarket.Example
             typeof(EvolutionAnimationMenu), typeof(GeneralManagerMenu), typeof(EvolutionAnimationController),
             typeof(GachaAnimationController), typeof(CameraMovementController), typeof(MarketVisualFeedbackSystem),
             typeof(BuildAnimationController), typeof(Timer), typeof(UIEffects), typeof(EmployeeProgressSystemSprites),
+            typeof(GachaShopCamera), typeof(EpicResearchCamera),
+            typeof(InitializeAnalytics), typeof(InitializeFacebook), typeof(iPadCanvasScaler),
         };
 
         private readonly List<GameObject> _roots = new List<GameObject>();
@@ -124,14 +127,18 @@ namespace IdleMarket.Example
         {
             var text = new StringBuilder();
             MarketModel model = Model;
-            text.AppendLine($"money {model.money:0.##}  evolution {model.evolution}  running {Gameplay.IsRunning}");
+            text.AppendLine($"money {model.money:0.##}  served {model.customersServed}  cars {UnityEngine.Object.FindObjectsOfType<CarView>().Length}  evolution {model.evolution}  running {Gameplay.IsRunning}");
             foreach (var zone in model.zones.Values.Where(z => z.level > 0))
             {
-                text.AppendLine($"zone {zone.id} level {zone.level} employees {zone.TotalEmployees}");
+                text.AppendLine($"zone {zone.id} level {zone.level} employees {zone.TotalEmployees}{(zone.IsBoosted ? " boosted" : "")}");
             }
             foreach (TMP_Text label in UnityEngine.Object.FindObjectsOfType<TMP_Text>().Where(l => !string.IsNullOrEmpty(l.text)))
             {
                 text.AppendLine($"{label.name}: {label.text}");
+            }
+            foreach (var popup in UnityEngine.Object.FindObjectsOfType<Zaltanix.IdleMarket.UI.Popups.MarketPopup>().Where(p => p.IsVisible))
+            {
+                text.AppendLine("popup " + popup.GetType().Name);
             }
             text.Append("buttons: ").AppendLine(string.Join(", ", UnityEngine.Object.FindObjectsOfType<Button>()
                 .Where(b => b.interactable).Select(b => b.name).Distinct()));
@@ -169,19 +176,40 @@ namespace IdleMarket.Example
                 Container.InjectGameObject(root);
             }
             Container.ResolveRoots();
+            _handlers = builder.NewObject("Handlers").transform;
+            WireHandlers();
+        }
+
+        private Transform _handlers;
+
+        /// <summary>
+        /// A named scene button wired to a public handler, as the editor wires the zones' and
+        /// menus' buttons to the game's handlers.
+        /// </summary>
+        private Button AddButton(string name, Action onClick)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(_handlers, false);
+            var button = go.AddComponent<Button>();
+            button.onClick.AddListener(() => onClick());
+            return button;
         }
 
         private static void RegisterPrefabs()
         {
             var builder = new SceneBuilder(true);
             Register(builder, "Pool/GeneratorController", typeof(GeneratorController), typeof(GeneratorView));
-            Register(builder, "Pool/CheckoutController", typeof(CheckoutController), typeof(GeneratorView));
+            Register(builder, "Pool/CheckoutController", typeof(CheckoutController), typeof(GeneratorView), typeof(AudioSource));
             Register(builder, "Pool/ToiletController", typeof(ToiletController), typeof(GeneratorView));
-            Register(builder, "Pool/ParkingController", typeof(ParkingController), typeof(GeneratorView));
-            Register(builder, "Pool/PeopleView", typeof(PeopleView));
-            Register(builder, "Pool/PeopleVIPView", typeof(PeopleVIPView));
-            Register(builder, "Pool/CarView", typeof(CarView));
-            Register(builder, "Pool/CarVIPView", typeof(CarVIPView));
+            GameObject parking = Register(builder, "Pool/ParkingController", typeof(ParkingController), typeof(GeneratorView));
+            Link(parking.GetComponent<ParkingController>(), "_undergroundSlotsCount", 4);
+            foreach (GameObject people in new[] { Register(builder, "Pool/PeopleView", typeof(PeopleView)), Register(builder, "Pool/PeopleVIPView", typeof(PeopleVIPView)) })
+            {
+                // The man that walks is the visual that is shown, seated and moved.
+                Link(people.GetComponent<PeopleView>(), "_visualMan", people.GetComponentInChildren<Man>().transform);
+            }
+            Register(builder, "Pool/CarView", typeof(CarView), typeof(CarAnimatorBinder));
+            Register(builder, "Pool/CarVIPView", typeof(CarVIPView), typeof(CarAnimatorBinder));
             Register(builder, "Pool/VIPHelicopter", typeof(VIPHelicopter));
             Register(builder, "Pool/ProgressWidgetSprite", typeof(EmployeeProgressWidgetSprite));
             foreach (string particle in new[] { "FX_Cash", "FX_Warning1", "FX_Warning2", "FX_Warning3", "FX_respawnFromCabin" })
@@ -193,7 +221,9 @@ namespace IdleMarket.Example
             {
                 for (int i = 0; i < generator.prefab_levels.Length; i++)
                 {
-                    Register(builder, "ThemePark/" + generator.prefab + "_" + i, typeof(GeneratorVisualModel));
+                    GameObject level = Register(builder, "ThemePark/" + generator.prefab + "_" + i, typeof(GeneratorVisualModel));
+                    // No ride animation: a ride lasts 10 s per turn.
+                    level.GetComponent<GeneratorVisualModel>().amusementAnimations.Clear();
                 }
             }
             foreach (int shops in new[] { 3, 5 })
@@ -202,11 +232,37 @@ namespace IdleMarket.Example
                 var visual = island.AddComponent<MarketVisualModel>();
                 visual.zoneAnchors = staticModel.Generators.Select(g => builder.NewObject(g.id, island.transform).transform).ToArray();
                 builder.FillAll(island);
+                // Checkouts in a row past the entry, the other zones behind them, the waiting zone behind those.
+                int checkouts = 0, zones = 0;
+                foreach (Transform anchor in visual.zoneAnchors)
+                {
+                    anchor.localPosition = anchor.name.StartsWith("SECURITY")
+                        ? new Vector3(checkouts++ * 6f - 9f, 0f, 8f) : new Vector3(zones++ * 8f - 24f, 0f, 16f);
+                }
+                visual.checkoutWaitZone.transform.localPosition = new Vector3(0f, 0f, 3f);
+                visual.checkoutWaitZone.size = new Vector3(6f, 1f, 2f);
+                visual.waitingZones = new BoxCollider[0];
+                visual.waitZone.transform.localPosition = new Vector3(0f, 0f, 26f);
+                visual.waitZone.size = new Vector3(10f, 1f, 4f);
                 Resources.Register("ThemePark/island/island_" + shops, island);
             }
         }
 
-        private static void Register(SceneBuilder builder, string path, params Type[] types)
+        /// <summary>Sets a serialized reference as the editor links it in a prefab.</summary>
+        private static void Link(Component component, string field, object value)
+        {
+            for (Type type = component.GetType(); ; type = type.BaseType)
+            {
+                FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+                if (info != null)
+                {
+                    info.SetValue(component, value);
+                    return;
+                }
+            }
+        }
+
+        private static GameObject Register(SceneBuilder builder, string path, params Type[] types)
         {
             GameObject prefab = builder.NewObject(path.Substring(path.LastIndexOf('/') + 1));
             foreach (Type type in types)
@@ -215,6 +271,7 @@ namespace IdleMarket.Example
             }
             builder.FillAll(prefab);
             Resources.Register(path, prefab);
+            return prefab;
         }
     }
 }

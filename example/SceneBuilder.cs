@@ -72,7 +72,9 @@ namespace IdleMarket.Example
                 {
                     if (value == null || (value is UnityEngine.Object o && o == null))
                     {
-                        field.SetValue(component, Create(type, Label(field.Name), component.transform, 0, depth));
+                        // A behaviour of that type on the object itself is the one the editor links.
+                        Component own = typeof(MonoBehaviour).IsAssignableFrom(type) ? component.GetComponent(type) : null;
+                        field.SetValue(component, own != null ? own : Create(type, Label(field.Name), component.transform, 0, depth));
                     }
                 }
                 else if (type.IsArray && IsObjectType(type.GetElementType()))
@@ -87,7 +89,12 @@ namespace IdleMarket.Example
                         field.SetValue(component, array);
                     }
                 }
-                else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) && IsObjectType(type.GetGenericArguments()[0]))
+                else if (value == null && (type.IsArray || type == typeof(string) || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))) && !IsListOfObjects(type))
+                {
+                    // Unity's serializer never leaves a list or a string null.
+                    field.SetValue(component, type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : type == typeof(string) ? "" : Activator.CreateInstance(type));
+                }
+                else if (IsListOfObjects(type))
                 {
                     var list = (IList)value ?? (IList)Activator.CreateInstance(type);
                     if (list.Count == 0)
@@ -112,6 +119,13 @@ namespace IdleMarket.Example
             {
                 return null;
             }
+            if (!typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject))
+            {
+                // An asset (mesh, clip, material, sprite...): a blank one.
+                var asset = (UnityEngine.Object)Activator.CreateInstance(type, true);
+                asset.name = name;
+                return asset;
+            }
             GameObject go = NewObject(name, parent);
             go.transform.localPosition = new Vector3(index * 2f, 0f, 0f);
             if (type == typeof(GameObject))
@@ -135,9 +149,14 @@ namespace IdleMarket.Example
             return fieldName.TrimStart('_');
         }
 
+        private static bool IsListOfObjects(Type type)
+        {
+            return type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) && IsObjectType(type.GetGenericArguments()[0]);
+        }
+
         private static bool IsObjectType(Type type)
         {
-            return type == typeof(GameObject) || (typeof(Component).IsAssignableFrom(type) && !type.IsInterface);
+            return typeof(UnityEngine.Object).IsAssignableFrom(type) && !type.IsInterface;
         }
 
         /// <summary>Public or [SerializeField] fields declared by the game's own classes.</summary>

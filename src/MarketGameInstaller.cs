@@ -9,6 +9,7 @@ using Zaltanix.Frameworks.Assertion.Systems;
 using Zaltanix.IdleMarket.Boosters;
 using Zaltanix.IdleMarket.Cars;
 using Zaltanix.IdleMarket.Checkout;
+using Zaltanix.IdleMarket.LocalNotification;
 using Zaltanix.IdleMarket.Market;
 using Zaltanix.IdleMarket.Marketing;
 using Zaltanix.IdleMarket.Model;
@@ -24,6 +25,7 @@ using Zaltanix.IdleMarket.ShopRating;
 using Zaltanix.IdleMarket.Toilets;
 using Zaltanix.IdleMarket.Tutorial;
 using Zaltanix.IdleMarket.UI;
+using Zaltanix.IdleMarket.Utils;
 using Zaltanix.IdleMarket.VIP;
 using Zaltanix.IdleMarket.VIP.Calls;
 using Zaltanix.Messaging;
@@ -87,6 +89,8 @@ namespace Zaltanix.IdleMarket
             Container.Bind<UISystem>().FromComponentInHierarchy().AsSingle();
             Container.Bind<TutorialSystem>().FromComponentInHierarchy().AsSingle();
             Container.Bind<GameObjectPool>().WithId("gameplay").FromComponentInHierarchy().AsSingle();
+            Container.Bind<GachaShopCamera>().FromComponentInHierarchy().AsSingle();
+            Container.Bind<EpicResearchCamera>().FromComponentInHierarchy().AsSingle();
 
             // The game's plain systems.
             Container.Bind<SaveSystem>().AsSingle();
@@ -121,6 +125,9 @@ namespace Zaltanix.IdleMarket
             kernelSettings.tasks.Add(new TaskStartGame());
             Container.Bind<KernelSettings>().FromInstance(kernelSettings);
             Container.Bind<Kernel>().AsSingle();
+
+            // The game's reminders, collected when it goes to background.
+            Container.Resolve<LocalPushNotificationSystem>().Register(Container.Instantiate<MarketLocalNotificationGenerator>());
         }
     }
 }

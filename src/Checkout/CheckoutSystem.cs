@@ -95,6 +95,14 @@ namespace Zaltanix.IdleMarket.Checkout
             _controllers.Add((CheckoutController) gen);
         }
 
+        /// <summary>
+        /// Forgets every counter when the generators go back to the pool.
+        /// </summary>
+        public void RemoveAllCheckouts()
+        {
+            _controllers.Clear();
+        }
+
         public double GetCheckoutsClientPerMin()
         {
             double totalProductFromCheckouts = 0;

@@ -1314,6 +1314,7 @@ namespace Zaltanix.IdleMarket.Market
             }
 
             _model.generatorControllers = new Dictionary<string, GeneratorControllerBase>();
+            _checkoutSystem.RemoveAllCheckouts();
         }
 
         private void PlayRandomCheckout()

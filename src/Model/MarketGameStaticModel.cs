@@ -28,6 +28,10 @@ namespace Zaltanix.IdleMarket.Model
         [JsonProperty("money_vans")] private List<MoneyVanStaticModel> _moneyVans = new List<MoneyVanStaticModel>();
         [JsonProperty("quests")] private List<QuestStaticModel> _quests = new List<QuestStaticModel>();
         [JsonProperty("in_apps")] private List<InAppStaticModel> _inApps = new List<InAppStaticModel>();
+        /// <summary>
+        /// The gacha spins the shop offers, in shop order.
+        /// </summary>
+        [JsonProperty("gacha_spins")] public List<GachaSpinStaticModel> GachaSpins = new List<GachaSpinStaticModel>();
 
         public MarketGameStaticModel()
         {
@@ -54,6 +58,14 @@ namespace Zaltanix.IdleMarket.Model
         }
 
         public GeneratorStaticModel GetGeneratorStaticModel(string id) => Generators.Find(generator => generator.id == id);
+        /// <summary>
+        /// Every premium research, in the static data's order.
+        /// </summary>
+        public IReadOnlyList<PremiumResearchStaticModel> Researches => _researches;
+        /// <summary>
+        /// Every in-app item, in the static data's order.
+        /// </summary>
+        public IReadOnlyList<InAppStaticModel> InApps => _inApps;
         public PremiumResearchStaticModel GetResearch(string id) => _researches.Find(research => research.id == id);
         public MoneyVanStaticModel GetMoneyVan(string id) => _moneyVans.Find(van => van.id == id);
         public QuestStaticModel GetQuest(string templateId) => _quests.Find(quest => quest.id == templateId);

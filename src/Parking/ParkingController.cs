@@ -146,9 +146,13 @@ namespace Zaltanix.IdleMarket.Parking
             return _model.GetCurrentProduction();
         }
 
+        /// <summary>
+        /// A car that would bring one person brings two with the FAMILY research's probability.
+        /// </summary>
         public int CalculateRandomPeopleAmount()
         {
-            return Random.Range(_minPeoplePerCar, _maxPeoplePerCar + 1);
+            int people = Random.Range(_minPeoplePerCar, _maxPeoplePerCar + 1);
+            return people < 2 && Random.Range(0f, 1f) < _marketSystem.GetModel().Research.probailityTwoPeopleInside ? 2 : people;
         }
 
         public float GetParkingRating()

@@ -6,7 +6,6 @@ using Zaltanix.IdleMarket.Market;
 using Zaltanix.IdleMarket.Model;
 using Zaltanix.IdleMarket.PremiumResearch;
 using Zaltanix.Messaging;
-using zaltanix.coreserver.calls;
 using zaltanix.coreserver.controllers;
 using UnityEngine;
 using Zenject;
@@ -26,14 +25,16 @@ namespace Zaltanix.IdleMarket.Saves
         /// </summary>
         private const int SAVE_INTERVAL = 30;
         /// <summary>
-        /// Shorter absences earn nothing extra, as the market kept running.
+        /// Shorter gaps (a save just made, a quick switch away) are not simulated, as the
+        /// simulation also fills the parking and the queues at once.
         /// </summary>
         private const int MIN_OFFLINE_SECONDS = 60;
 
         [Inject] private MarketGameStaticModel _staticModel;
         [Inject] private PremiumResearchRuntimeModel _researchModel;
         [Inject] private ServerTimeController _serverTime;
-        [Inject] private CallFactory _callFactory;
+        [Inject] private CallSaveData.Factory _saveDataFactory;
+        [Inject] private CallLoadData.Factory _loadDataFactory;
         [Inject] private IMessageBus _messageBus;
 
         private GameplaySystem _gameplay;
@@ -109,7 +110,7 @@ namespace Zaltanix.IdleMarket.Saves
         /// </summary>
         public void ServerLoad(Action onSuccess, Action<int> onError)
         {
-            var call = _callFactory.Create<CallLoadData>();
+            var call = _loadDataFactory.Create();
             call.dataName = DATA_NAME;
             call.Call(reply =>
             {
@@ -170,7 +171,7 @@ namespace Zaltanix.IdleMarket.Saves
             if (forced || now - _lastServerSave >= SAVE_INTERVAL)
             {
                 _lastServerSave = now;
-                var call = _callFactory.Create<CallSaveData>();
+                var call = _saveDataFactory.Create();
                 call.dataName = DATA_NAME;
                 call.dataTime = now;
                 call.body = json;

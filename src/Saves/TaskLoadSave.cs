@@ -17,8 +17,15 @@ namespace Zaltanix.IdleMarket.Saves
 		[Inject]
 		private IMessageBusGlobalSubscriber _messageBus;
 
+		[Inject]
+		private MarketGameStaticModel _gameStaticModel;
+
+		/// <summary>
+		/// A new player's market, saved locally and on the server.
+		/// </summary>
 		private void CreateStartSave()
 		{
+			_saveSystem.Save(SaveModel.CreateInitialModel(_gameStaticModel), true);
 		}
 
 		/// <summary>

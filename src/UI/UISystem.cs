@@ -5,6 +5,7 @@ using zaltanix.corebase.user;
 using Zaltanix.IdleMarket.Events;
 using Zaltanix.IdleMarket.Market;
 using Zaltanix.IdleMarket.UI.Evolution;
+using Zaltanix.IdleMarket.UI.GeneralManager;
 using Zaltanix.IdleMarket.UI.Widgets;
 using Zaltanix.IdleMarket.Utils;
 using Zaltanix.Messaging;
@@ -23,11 +24,14 @@ namespace Zaltanix.IdleMarket.UI
         [SerializeField] private TextMeshProUGUI _moneyLabel;
         [SerializeField] private TextMeshProUGUI _gemsLabel;
         [SerializeField] private CanvasGroup _mainMenu;
+        [SerializeField] private QuestsPanel _questsPanel;
 
         [Header("Menus")]
-        [SerializeField] private MarketMenu _shopMenu;
+        [SerializeField] private ShopMenu _shopMenu;
+        [SerializeField] private CollectionMenu _collectionMenu;
         [SerializeField] private EvolutionMenu _evolutionMenu;
         [SerializeField] private PrestigeMenu _prestigeMenu;
+        [SerializeField] private GeneralManagerMenu _generalManagerMenu;
 
         [Header("Systems")]
         [SerializeField] private PopupsSystem _popups;
@@ -67,7 +71,8 @@ namespace Zaltanix.IdleMarket.UI
                 return;
             }
 
-            foreach (var menu in new MarketMenu[] { _shopMenu, _evolutionMenu, _prestigeMenu })
+            _questsPanel.Initialize();
+            foreach (var menu in new MarketMenu[] { _shopMenu, _collectionMenu, _evolutionMenu, _prestigeMenu, _generalManagerMenu })
             {
                 menu.Initialize();
                 menu.gameObject.SetActive(false);
@@ -82,6 +87,7 @@ namespace Zaltanix.IdleMarket.UI
         {
             _moneyLabel.text = _marketSystem.GetMoney().ToShortUnitWithUnits();
             _gemsLabel.text = _userModel.resources["gems"].Value.ToString();
+            _questsPanel.Refresh();
         }
 
         /// <summary>

@@ -15,6 +15,8 @@ namespace DG.Tweening
         static DOTween()
         {
             Engine.Ticked += Update;
+            // Tweens of the scene that a reset forgets stop with it.
+            Engine.Resetting += _tweens.Clear;
         }
 
         /// <summary>Creates an empty sequence that starts playing on the next tick.</summary>

@@ -15,6 +15,7 @@ public static class LeanTween
     static LeanTween()
     {
         Engine.Ticked += Update;
+        Engine.Resetting += _tweens.Clear;
     }
 
     /// <summary>Tweens a Vector3 from one value to another over time seconds; see setOnUpdate.</summary>

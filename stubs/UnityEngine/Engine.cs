@@ -107,9 +107,13 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Raised first by Reset, for stand-ins that keep running state between frames.</summary>
+        public static event Action Resetting;
+
         /// <summary>Forgets every scene object, coroutine, registered resource, scene and the clock (for tests).</summary>
         public static void Reset()
         {
+            Resetting?.Invoke();
             foreach (GameObject go in _objects)
             {
                 go.destroyed = true;

@@ -203,7 +203,16 @@ namespace UnityEngine
         /// <summary>Stand-in only: how long each state lasts, in seconds at speed 1.</summary>
         public float stateLength = 1f;
 
+        /// <summary>Stand-in only: the controller's default state, entered each time the animator is enabled.</summary>
+        public string defaultState = "Default";
+
         public float speed { get; set; } = 1f;
+
+        private void OnEnable()
+        {
+            Rebind();
+            Enter(defaultState, 0f);
+        }
 
         public bool GetBool(string name) => _parameters.TryGetValue(name, out object v) && v is bool b && b;
 

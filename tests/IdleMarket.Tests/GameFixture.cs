@@ -19,6 +19,7 @@ namespace IdleMarket.Tests
         {
             Environment.SetEnvironmentVariable("IDLEMARKET_DATA", Path.Combine(_folder, "data"));
             Environment.SetEnvironmentVariable("IDLEMARKET_SERVER_DIR", Path.Combine(_folder, "server"));
+            zaltanix.coreserver.GameServer.Default = null;
             Host = new GameHost();
         }
 

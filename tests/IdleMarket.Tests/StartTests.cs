@@ -1,4 +1,6 @@
+using Game.Scripts.Events;
 using Xunit;
+using Zaltanix.Messaging;
 using zaltanix.coreserver.controllers;
 using Zaltanix.IdleMarket.Model;
 
@@ -28,6 +30,14 @@ namespace IdleMarket.Tests
             Assert.False(Host.Gameplay.IsRunning);
             Assert.True(Host.Press("pauseButton"));
             Assert.True(Host.Gameplay.IsRunning);
+
+            var bus = Host.Container.Resolve<IMessageBus>();
+            int background = 0, foreground = 0;
+            bus.Subscribe<GameGoesToBackgroundEvent>(e => background++);
+            bus.Subscribe<GameReturnsFromBackgroundEvent>(e => foreground++);
+            UnityEngine.Engine.SendApplicationPause(true);
+            UnityEngine.Engine.SendApplicationPause(false);
+            Assert.Equal((1, 1), (background, foreground));
         }
 
         [Fact]

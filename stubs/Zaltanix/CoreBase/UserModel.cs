@@ -3,7 +3,10 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Zaltanix.Core.Game.Base.Model.Quests;
+using Zaltanix.Core.Game.Base.Warehouses;
 using zaltanix.coreserver.calls;
+using zaltanix.coreserver.calls.quests;
 using Zenject;
 
 namespace zaltanix.corebase.user
@@ -41,6 +44,7 @@ namespace zaltanix.corebase.user
         [Inject(Id = "localplayer")] private UserModel _user;
         [Inject] private CallFactory _callFactory;
         [Inject(Id = "localplayer", Optional = true)] private IGameDynamicModel _dynamicModel;
+        [Inject(Optional = true)] private IWarehouse<QuestGroup> _questGroups;
 
         public int GetResourceAmount(string id)
         {
@@ -48,8 +52,8 @@ namespace zaltanix.corebase.user
         }
 
         /// <summary>
-        /// Fetches the account into the local player model, and the player's game data (researches,
-        /// quests) into the local game data.
+        /// Fetches the account into the local player model, the player's game data (researches,
+        /// quests) into the local game data, and registers the quest groups.
         /// </summary>
         public void Login(Action onSuccess, Action<int> onError = null)
         {
@@ -58,19 +62,26 @@ namespace zaltanix.corebase.user
             {
                 if (call.dynamic != null && _dynamicModel != null)
                     JsonConvert.PopulateObject(call.dynamic.ToString(), _dynamicModel);
+                foreach (var group in call.quest_groups ?? new JArray())
+                {
+                    var template = group["template"].ToObject<QuestGroupStaticModel>();
+                    _questGroups?.Register(template.id, new QuestGroup(template, group["data"].ToObject<QuestGroupDynamicModel>()));
+                }
                 onSuccess?.Invoke();
             }, reply => onError?.Invoke(reply.errorCode));
         }
     }
 
     /// <summary>
-    /// Signs in: the reply's "player" fills the local player model; "dynamic" holds the game data.
+    /// Signs in: the reply's "player" fills the local player model; "dynamic" holds the game data,
+    /// "quest_groups" each group's template and the player's quests of it.
     /// </summary>
     public class CallLogin : CallBase
     {
         [Inject] public coreserver.CoreServerSettings serverSettings;
         [Inject(Id = "localplayer")] public UserModel player;
         public JObject dynamic;
+        public JArray quest_groups;
 
         [Inject]
         public void OnInject()

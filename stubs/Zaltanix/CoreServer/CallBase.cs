@@ -83,6 +83,16 @@ namespace zaltanix.coreserver.calls
         private static readonly Queue<(CallBase call, Action<CallBase> ok, Action<CallBase> fail)> _pending =
             new Queue<(CallBase, Action<CallBase>, Action<CallBase>)>();
 
+        static ServerConnection()
+        {
+            // Calls still waiting when the engine resets belong to the forgotten scene.
+            Engine.Resetting += () =>
+            {
+                _pending.Clear();
+                Engine.Ticked -= Flush;
+            };
+        }
+
         public static void Send(CallBase call, Action<CallBase> onSuccess, Action<CallBase> onError)
         {
             _pending.Enqueue((call, onSuccess, onError));

@@ -34,16 +34,27 @@ namespace zaltanix.coreserver
         public static int VipGems = 5;
 
         private static GameServer _default;
+        private static bool _defaultSet;
 
         /// <summary>
-        /// The server calls go to; by default it keeps its files in IDLEMARKET_SERVER_DIR or
-        /// the temp dir.
+        /// The server calls go to; unless set, the one keeping its files in IDLEMARKET_SERVER_DIR
+        /// (or the temp dir) as that setting is now. Setting null goes back to that.
         /// </summary>
         public static GameServer Default
         {
-            get => _default ??= new GameServer(Environment.GetEnvironmentVariable("IDLEMARKET_SERVER_DIR")
-                                                ?? Path.Combine(Path.GetTempPath(), "idlemarket-server"));
-            set => _default = value;
+            get
+            {
+                var folder = Environment.GetEnvironmentVariable("IDLEMARKET_SERVER_DIR")
+                             ?? Path.Combine(Path.GetTempPath(), "idlemarket-server");
+                if (!_defaultSet && _default?._folder != folder)
+                    _default = new GameServer(folder);
+                return _default;
+            }
+            set
+            {
+                _default = value;
+                _defaultSet = value != null;
+            }
         }
 
         private readonly string _folder;
@@ -104,17 +115,30 @@ namespace zaltanix.coreserver
         }
 
         /// <summary>
-        /// Answers the whole game data: researches and quests.
+        /// Answers the whole game data: researches and quests, and each quest group with the
+        /// player's quests of it.
         /// </summary>
-        private static JObject Login(Account account)
+        private JObject Login(Account account)
         {
+            var groups = new JArray();
+            foreach (var group in Data.questGroups)
+            {
+                var held = account.quests.Values.Where(q => group.quests.Contains(q.template_id)).Select(q => q.id);
+                groups.Add(new JObject
+                {
+                    ["template"] = JObject.FromObject(group),
+                    ["data"] = JObject.FromObject(new QuestGroupDynamicModel { id = group.id, quests = held.ToArray() })
+                });
+            }
+
             return new JObject
             {
                 ["dynamic"] = new JObject
                 {
                     ["premium_researches"] = JObject.FromObject(account.researches),
                     ["quests"] = JObject.FromObject(account.quests)
-                }
+                },
+                ["quest_groups"] = groups
             };
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for zaltanix.coreserver.controllers: the server clock (wall clock plus a settable offset).
+// Stand-in for zaltanix.coreserver.controllers: the server clock (start time plus engine time plus a settable offset).
 using System;
 using UnityEngine;
 using Zaltanix.Messaging;
@@ -6,8 +6,9 @@ using Zaltanix.Messaging;
 namespace zaltanix.coreserver.controllers
 {
     /// <summary>
-    /// Server time in Unix seconds. Sends SecondElapsedEvent on the bus each time the second
-    /// changes, checked every engine tick.
+    /// Server time in Unix seconds: the wall clock when the program started, moved on by every
+    /// engine tick (so the host's advanced time passes on the server too) and by OffsetSeconds.
+    /// Sends SecondElapsedEvent on the bus each time the second changes, until the engine resets.
     /// </summary>
     public class ServerTimeController
     {
@@ -27,7 +28,15 @@ namespace zaltanix.coreserver.controllers
                 System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture,
                 out var offset) ? offset : 0;
 
-        public static DateTime UtcNow => DateTime.UtcNow.AddSeconds(OffsetSeconds);
+        private static readonly DateTime _start = DateTime.UtcNow;
+        private static double _engineSeconds;
+
+        static ServerTimeController()
+        {
+            Engine.Ticked += deltaTime => _engineSeconds += deltaTime;
+        }
+
+        public static DateTime UtcNow => _start.AddSeconds(_engineSeconds + OffsetSeconds);
 
         public static int Timestamp => (int)new DateTimeOffset(UtcNow).ToUnixTimeSeconds();
 
@@ -39,11 +48,18 @@ namespace zaltanix.coreserver.controllers
             _messageBus = messageBus;
             _lastTimestamp = Timestamp;
             Engine.Ticked += OnTicked;
+            Engine.Resetting += OnResetting;
         }
 
         public int GetServerTimestamp()
         {
             return Timestamp;
+        }
+
+        private void OnResetting()
+        {
+            Engine.Ticked -= OnTicked;
+            Engine.Resetting -= OnResetting;
         }
 
         private void OnTicked(float deltaTime)

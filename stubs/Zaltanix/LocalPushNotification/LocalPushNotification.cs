@@ -63,6 +63,7 @@ namespace zaltanix.localpushnotification
         public void Schedule(PendingNotification notification)
         {
             Scheduled.Add((ServerTimeController.UtcNow.AddSeconds(notification.delay), notification));
+            UnityEngine.Debug.Log($"notification scheduled: {notification.trackingType} in {notification.delay:0} s \"{notification.subtitle}\"");
         }
 
         public void CancelAll()
