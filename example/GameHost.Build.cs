@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Zaltanix.IdleMarket.Generators;
 using Zaltanix.IdleMarket.Model;
@@ -17,7 +16,7 @@ namespace IdleMarket.Example
         partial void WireBuildButtons()
         {
             SellingPointProductListDisplayer products = AddProductList();
-            foreach (GeneratorStaticModel zone in new MarketGameStaticModel().Generators)
+            foreach (GeneratorStaticModel zone in Container.Resolve<MarketGameStaticModel>().Generators)
             {
                 string id = zone.id;
                 AddButton("build:" + id, () => Market.LevelUpGenerator(id));
@@ -40,8 +39,7 @@ namespace IdleMarket.Example
             GameObject container = builder.NewObject("products", list.transform);
             builder.NewObject("product", container.transform).AddComponent<SellingPointProductListNode>();
             var displayer = list.AddComponent<SellingPointProductListDisplayer>();
-            typeof(SellingPointProductListDisplayer).GetField("_productsContainer", BindingFlags.Instance | BindingFlags.NonPublic)
-                .SetValue(displayer, new List<Transform> { container.transform });
+            Link(displayer, "_productsContainer", new List<Transform> { container.transform });
             builder.FillAll(list);
             Container.InjectGameObject(list);
             displayer.Initialize();

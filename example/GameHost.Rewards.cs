@@ -3,7 +3,6 @@ using UnityEngine;
 using zaltanix.video;
 using zaltanix.video.events;
 using Zaltanix.IdleMarket.UI;
-using Zaltanix.IdleMarket.UI.Popups;
 using Zaltanix.IdleMarket.Utils.Animations.StateMachineBehaviours;
 using Zaltanix.IdleMarket.VIP;
 using Zaltanix.Messaging;
@@ -24,8 +23,6 @@ namespace IdleMarket.Example
             Resources.Load<VIPHelicopter>("Pool/VIPHelicopter").GetComponentInChildren<Animator>(true)
                 .stateBehaviours.Add(ScriptableObject.CreateInstance<FinishReporter>());
 
-            // The scene holds the booster popup closed until a booster button opens it.
-            UnityEngine.Object.FindObjectOfType<WatchVideoForBoosterPopup>().gameObject.SetActive(false);
             PopupsSystem popups = Container.Resolve<UISystem>().Popups;
             AddButton("video:powerup", WatchPowerUpVideo);
             AddButton("booster:Bus", () => popups.ShowWatchVideoForBusBoosterPopup());

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Zaltanix.IdleMarket.Generators;
@@ -36,7 +35,7 @@ namespace IdleMarket.Example
             // The waiting popup has no close button; the background dims to 60 %.
             var waiting = Object.FindObjectOfType<WaitingServerResponsePopup>();
             Object.DestroyImmediate(waiting.GetComponentsInChildren<Button>(true).First(b => b.name == "closeButton").gameObject);
-            typeof(PopupsSystem).GetField("_backgroundOpacity", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(ui.Popups, 0.6f);
+            Link(ui.Popups, "_backgroundOpacity", 0.6f);
             foreach (MarketPopup popup in Object.FindObjectsOfType<MarketPopup>())
             {
                 popup.gameObject.SetActive(false);

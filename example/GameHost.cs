@@ -175,7 +175,6 @@ namespace IdleMarket.Example
             {
                 Container.InjectGameObject(root);
             }
-            Container.ResolveRoots();
             _handlers = builder.NewObject("Handlers").transform;
             WireHandlers();
         }

@@ -25,11 +25,6 @@ namespace IdleMarket.Example
             _asset = asset;
         }
 
-        public T AddSingleton<T>(Transform parent = null) where T : Component
-        {
-            return (T)AddSingleton(typeof(T), parent);
-        }
-
         public Component AddSingleton(Type type, Transform parent = null)
         {
             Component component = NewObject(type.Name, parent).AddComponent(type);

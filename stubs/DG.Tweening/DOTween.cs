@@ -35,16 +35,16 @@ namespace DG.Tweening
             });
         }
 
-        /// <summary>Pauses every root tween with this id; returns how many.</summary>
-        public static int Pause(object id)
+        /// <summary>Pauses every root tween with this id.</summary>
+        public static void Pause(object id)
         {
-            return ForId(id, t => t.isPlaying = false);
+            SetPlaying(id, false);
         }
 
-        /// <summary>Resumes every root tween with this id; returns how many.</summary>
-        public static int Play(object id)
+        /// <summary>Resumes every root tween with this id.</summary>
+        public static void Play(object id)
         {
-            return ForId(id, t => t.isPlaying = true);
+            SetPlaying(id, true);
         }
 
         /// <summary>No pool to size in the stand-in.</summary>
@@ -57,18 +57,15 @@ namespace DG.Tweening
             _tweens.Add(tween);
         }
 
-        internal static int KillTarget(object target, bool complete)
+        internal static void KillTarget(object target)
         {
-            int count = 0;
-            foreach (var tween in _tweens.ToArray())
+            foreach (var tween in _tweens)
             {
-                if (tween.isActive && !tween.isNested && Equals(tween.target, target))
+                if (!tween.isNested && Equals(tween.target, target))
                 {
-                    tween.Kill(complete);
-                    count++;
+                    tween.Kill();
                 }
             }
-            return count;
         }
 
         internal static float Evaluate(Ease ease, float t)
@@ -86,18 +83,15 @@ namespace DG.Tweening
             }
         }
 
-        private static int ForId(object id, Action<Tween> action)
+        private static void SetPlaying(object id, bool playing)
         {
-            int count = 0;
             foreach (var tween in _tweens)
             {
                 if (tween.isActive && !tween.isNested && Equals(tween.id, id))
                 {
-                    action(tween);
-                    count++;
+                    tween.isPlaying = playing;
                 }
             }
-            return count;
         }
 
         private static void Update(float deltaTime)

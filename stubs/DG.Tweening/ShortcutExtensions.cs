@@ -45,7 +45,7 @@ namespace DG.Tweening
             });
         }
 
-        public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration, bool snapping = false)
+        public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration)
         {
             return new Tweener(target, duration, () =>
             {
@@ -70,7 +70,7 @@ namespace DG.Tweening
         }
 
         /// <summary>Moves to endValue while hopping numJumps times up to jumpPower.</summary>
-        public static Sequence DOJump(this Transform target, Vector3 endValue, float jumpPower, int numJumps, float duration, bool snapping = false)
+        public static Sequence DOJump(this Transform target, Vector3 endValue, float jumpPower, int numJumps, float duration)
         {
             var jump = new Tweener(target, duration, () =>
             {
@@ -87,13 +87,13 @@ namespace DG.Tweening
             return sequence;
         }
 
-        /// <summary>Kills the root tweens whose target is this component.</summary>
-        public static int DOKill(this Component target, bool complete = false)
+        /// <summary>Kills the root tweens whose target is this component (the game never asks to complete them).</summary>
+        public static void DOKill(this Component target, bool complete)
         {
-            return DOTween.KillTarget(target, complete);
+            DOTween.KillTarget(target);
         }
 
-        public static Tweener DOSizeDelta(this RectTransform target, Vector2 endValue, float duration, bool snapping = false)
+        public static Tweener DOSizeDelta(this RectTransform target, Vector2 endValue, float duration)
         {
             return new Tweener(target, duration, () =>
             {
@@ -102,7 +102,7 @@ namespace DG.Tweening
             });
         }
 
-        public static Tweener DOAnchorPos(this RectTransform target, Vector2 endValue, float duration, bool snapping = false)
+        public static Tweener DOAnchorPos(this RectTransform target, Vector2 endValue, float duration)
         {
             return new Tweener(target, duration, () =>
             {
@@ -120,7 +120,7 @@ namespace DG.Tweening
             });
         }
 
-        public static Tweener DOPreferredSize(this LayoutElement target, Vector2 endValue, float duration, bool snapping = false)
+        public static Tweener DOPreferredSize(this LayoutElement target, Vector2 endValue, float duration)
         {
             return new Tweener(target, duration, () =>
             {

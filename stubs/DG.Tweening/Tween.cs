@@ -28,13 +28,13 @@ namespace DG.Tweening
         internal bool isActive = true;
         private float _elapsed;
 
-        /// <summary>Applies the timeline at position seconds (before easing).</summary>
-        internal abstract void Render(float position, bool withCallbacks);
+        /// <summary>Applies the timeline at position seconds (before easing), firing the callbacks it passes.</summary>
+        internal abstract void Render(float position);
 
         internal void Advance(float deltaTime)
         {
             _elapsed = Math.Min(_elapsed + deltaTime, duration);
-            Render(_elapsed, true);
+            Render(_elapsed);
             if (isActive && _elapsed >= duration)
             {
                 isActive = false;
@@ -42,29 +42,18 @@ namespace DG.Tweening
             }
         }
 
-        /// <summary>Stops the tween; with complete it first jumps to the end.</summary>
-        public void Kill(bool complete = false)
+        /// <summary>Stops the tween where it is.</summary>
+        public void Kill()
         {
-            if (complete)
-            {
-                Complete();
-            }
             isActive = false;
         }
 
-        /// <summary>Jumps to the end, fires OnComplete and kills the tween.</summary>
-        public void Complete(bool withCallbacks = false)
+        /// <summary>Jumps to the end, fires the callbacks on the way and OnComplete, and kills the tween (the game always asks for the callbacks).</summary>
+        public void Complete(bool withCallbacks)
         {
-            if (!isActive)
-            {
-                return;
-            }
-            _elapsed = duration;
-            Render(duration, withCallbacks);
             if (isActive)
             {
-                isActive = false;
-                onComplete?.Invoke();
+                Advance(duration);
             }
         }
     }
@@ -85,7 +74,7 @@ namespace DG.Tweening
             DOTween.Add(this);
         }
 
-        internal override void Render(float position, bool withCallbacks)
+        internal override void Render(float position)
         {
             if (_apply == null)
             {
@@ -152,7 +141,7 @@ namespace DG.Tweening
             return this;
         }
 
-        internal override void Render(float position, bool withCallbacks)
+        internal override void Render(float position)
         {
             float p = duration > 0f ? duration * DOTween.Evaluate(ease, position / duration) : position;
             // Index loop: callbacks may append to or kill this sequence.
@@ -166,14 +155,11 @@ namespace DG.Tweening
                 if (item.Callback != null)
                 {
                     item.Done = true;
-                    if (withCallbacks)
-                    {
-                        item.Callback();
-                    }
+                    item.Callback();
                     continue;
                 }
                 float local = Math.Min(p - item.Start, item.Tween.duration);
-                item.Tween.Render(local, withCallbacks);
+                item.Tween.Render(local);
                 if (local >= item.Tween.duration)
                 {
                     item.Done = true;

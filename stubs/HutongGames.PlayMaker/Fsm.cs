@@ -21,7 +21,7 @@ namespace HutongGames.PlayMaker
     }
 
     /// <summary>
-    /// A finite state machine. Build it with AddState / AddTransition / AddFsmInt, then Start.
+    /// A finite state machine. Build it with AddState / AddTransition / AddFsmInt; PlayMakerFSM starts it.
     /// Entering a state calls OnEnter on its actions; Event follows the active state's transition
     /// for that name (unknown events are ignored). A state whose actions have all finished (or
     /// that has none) fires "FINISHED".
@@ -38,12 +38,7 @@ namespace HutongGames.PlayMaker
 
         public FsmState[] States => _states.ToArray();
 
-        /// <summary>The state Start enters; defaults to the first state added.</summary>
-        public string StartState { get; set; }
-
-        public FsmState ActiveState { get; private set; }
-
-        public string ActiveStateName => ActiveState?.Name;
+        private FsmState ActiveState { get; set; }
 
         /// <summary>Adds a state running these actions.</summary>
         public FsmState AddState(string name, params FsmStateAction[] actions)
@@ -55,7 +50,6 @@ namespace HutongGames.PlayMaker
                 action.State = state;
             }
             _states.Add(state);
-            StartState = StartState ?? name;
             return state;
         }
 
@@ -66,9 +60,9 @@ namespace HutongGames.PlayMaker
         }
 
         /// <summary>Adds an int variable; pass it to actions' FsmInt fields to share it.</summary>
-        public FsmInt AddFsmInt(string name, int value = 0)
+        public FsmInt AddFsmInt(string name)
         {
-            var variable = new FsmInt(name) { Value = value };
+            var variable = new FsmInt();
             _ints[name] = variable;
             return variable;
         }
@@ -79,18 +73,17 @@ namespace HutongGames.PlayMaker
             return _ints.TryGetValue(name, out var variable) ? variable : null;
         }
 
-        /// <summary>Enters the start state (stateName, if given, becomes the start state).</summary>
-        public void Start(string stateName = null)
+        /// <summary>Enters the first state added.</summary>
+        internal void Start()
         {
-            StartState = stateName ?? StartState;
-            if (StartState != null)
+            if (_states.Count > 0)
             {
-                EnterState(GetState(StartState));
+                EnterState(_states[0]);
             }
         }
 
         /// <summary>Leaves the active state; events are ignored until the next Start.</summary>
-        public void Stop()
+        internal void Stop()
         {
             ActiveState = null;
             _next = null;

@@ -10,9 +10,9 @@ namespace HutongGames.PlayMaker
         /// <summary>The FSM the action belongs to (set by <see cref="Fsm.AddState"/>).</summary>
         public Fsm Fsm { get; internal set; }
 
-        public FsmState State { get; internal set; }
+        internal FsmState State { get; set; }
 
-        public bool Finished { get; internal set; }
+        internal bool Finished { get; set; }
 
         public virtual void OnEnter()
         {

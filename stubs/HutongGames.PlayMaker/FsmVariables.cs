@@ -5,17 +5,6 @@ namespace HutongGames.PlayMaker
 {
     public class FsmInt
     {
-        public FsmInt()
-        {
-        }
-
-        public FsmInt(string name)
-        {
-            Name = name;
-        }
-
-        public string Name { get; }
-
         public int Value { get; set; }
 
         public static implicit operator FsmInt(int value)

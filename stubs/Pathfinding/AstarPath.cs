@@ -22,13 +22,11 @@ namespace Pathfinding
     /// <summary>Describes a change to the graphs inside some bounds.</summary>
     public class GraphUpdateObject
     {
-        public Bounds bounds;
         public int setTag;
         public bool modifyTag;
 
         public GraphUpdateObject(Bounds bounds)
         {
-            this.bounds = bounds;
         }
     }
 }

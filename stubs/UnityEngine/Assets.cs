@@ -53,8 +53,8 @@ namespace UnityEngine
     {
         private static readonly Assembly StubAssembly = typeof(Object).Assembly;
 
-        internal static T Instantiate<T>(T original, Transform parent, bool worldPositionStays, Vector3? position, Quaternion? rotation)
-            where T : Object
+        /// <summary>Without a parent the clone takes the original's world pose; with one, its local pose.</summary>
+        internal static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             if (Object.IsNull(original))
             {
@@ -75,20 +75,14 @@ namespace UnityEngine
                 CopyFields(pair.Key, pair.Value, map, 0);
             }
             root.name = source.name + "(Clone)";
-            root.transform.localPosition = source.transform.position;
-            root.transform.localRotation = source.transform.rotation;
-            if (!Object.IsNull(parent))
+            if (Object.IsNull(parent))
             {
-                if (!worldPositionStays)
-                {
-                    root.transform.CopyPose(source.transform);
-                }
-                root.transform.SetParent(parent, worldPositionStays);
+                root.transform.localPosition = source.transform.position;
+                root.transform.localRotation = source.transform.rotation;
             }
-            if (position.HasValue)
+            else
             {
-                root.transform.position = position.Value;
-                root.transform.rotation = rotation.Value;
+                root.transform.SetParent(parent, false);
             }
             if (Object.IsNull(parent) || !parent.go.isAsset)
             {
@@ -103,7 +97,7 @@ namespace UnityEngine
 
         private static GameObject CloneObjects(GameObject source, Dictionary<object, object> map)
         {
-            var go = new GameObject(source.name, true, source.transform.GetType()) { tag = source.tag, layer = source.layer };
+            var go = new GameObject(source.name, true, source.transform.GetType()) { tag = source.tag };
             if (!source.activeSelf)
             {
                 go.SetActive(false);

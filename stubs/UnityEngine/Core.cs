@@ -37,34 +37,14 @@ namespace UnityEngine
 
         internal Object ShallowCopy() => (Object)MemberwiseClone();
 
-        public static T Instantiate<T>(T original) where T : Object => Cloner.Instantiate(original, null, true, null, null);
+        public static T Instantiate<T>(T original) where T : Object => Cloner.Instantiate(original, null);
 
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => Cloner.Instantiate(original, parent, false, null, null);
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-            => Cloner.Instantiate(original, parent, worldPositionStays, null, null);
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-            => Cloner.Instantiate(original, null, true, position, rotation);
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-            => Cloner.Instantiate(original, parent, true, position, rotation);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => Cloner.Instantiate(original, parent);
 
         /// <summary>Destroys the object at the end of the current frame (Engine.Tick).</summary>
-        public static void Destroy(Object obj) => Engine.DestroyLater(obj, 0f);
-
-        public static void Destroy(Object obj, float t) => Engine.DestroyLater(obj, t);
+        public static void Destroy(Object obj) => Engine.DestroyLater(obj);
 
         public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
-
-        public static void DontDestroyOnLoad(Object target)
-        {
-            GameObject go = target as GameObject ?? (target as Component)?.go;
-            if (!IsNull(go))
-            {
-                go.transform.root.gameObject.sceneName = SceneManagement.SceneManager.DontDestroyOnLoadScene;
-            }
-        }
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
 
@@ -97,21 +77,8 @@ namespace UnityEngine
         [NonSerialized] internal string sceneName;
         private bool _activeSelf = true;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name) : this(name, false, typeof(Transform))
         {
-        }
-
-        public GameObject(string name, params Type[] components)
-            : this(name, false, components.FirstOrDefault(t => typeof(Transform).IsAssignableFrom(t)) ?? typeof(Transform))
-        {
-            foreach (Type t in components.Where(t => !typeof(Transform).IsAssignableFrom(t)))
-            {
-                AddComponent(t);
-            }
         }
 
         internal GameObject(string name, bool asset, Type transformType)
@@ -136,16 +103,10 @@ namespace UnityEngine
 
         public string tag { get; set; } = "Untagged";
 
-        public int layer { get; set; }
-
         public bool activeSelf => _activeSelf;
 
         public bool activeInHierarchy
             => _activeSelf && (transform.parentRef is null || transform.parentRef.go.activeInHierarchy);
-
-        public SceneManagement.Scene scene => new SceneManagement.Scene(transform.root.gameObject.sceneName);
-
-        public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value)
         {
@@ -209,8 +170,6 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
 
-        public T[] GetComponents<T>() => components.OfType<T>().ToArray();
-
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -233,11 +192,11 @@ namespace UnityEngine
             }
         }
 
-        public T GetComponentInParent<T>(bool includeInactive = false)
+        public T GetComponentInParent<T>()
         {
             for (Transform t = transform; t is not null; t = t.parentRef)
             {
-                if (includeInactive || t.go.activeInHierarchy)
+                if (t.go.activeInHierarchy)
                 {
                     T c = t.go.GetComponent<T>();
                     if (c != null)
@@ -267,21 +226,15 @@ namespace UnityEngine
 
         public override string name { get => go.name; set => go.name = value; }
 
-        public string tag { get => go.tag; set => go.tag = value; }
-
-        public bool CompareTag(string t) => go.tag == t;
-
         public T GetComponent<T>() => go.GetComponent<T>();
 
         public Component GetComponent(Type type) => go.GetComponent(type);
-
-        public T[] GetComponents<T>() => go.GetComponents<T>();
 
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
 
-        public T GetComponentInParent<T>(bool includeInactive = false) => go.GetComponentInParent<T>(includeInactive);
+        public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
     }
 
     /// <summary>A component that can be enabled; gets the lifecycle messages.</summary>
@@ -332,11 +285,7 @@ namespace UnityEngine
 
         public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(c => c == routine);
 
-        public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(c => c.owner == this && c.Root == routine);
-
         public void StopCoroutine(string methodName) => Engine.StopCoroutines(c => c.owner == this && c.methodName == methodName);
-
-        public void StopAllCoroutines() => Engine.StopCoroutines(c => c.owner == this);
     }
 
     /// <summary>Data asset base.</summary>

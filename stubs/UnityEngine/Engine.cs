@@ -12,9 +12,6 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float unscaledTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
-        public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
     }
 
@@ -36,8 +33,6 @@ namespace UnityEngine
     /// <summary>An operation (scene load) that the stand-in completes at once.</summary>
     public class AsyncOperation : YieldInstruction
     {
-        public bool isDone => true;
-        public float progress => 1f;
     }
 
     /// <summary>A running coroutine: a stack of iterators and what the top one waits for.</summary>
@@ -46,7 +41,6 @@ namespace UnityEngine
         internal readonly MonoBehaviour owner;
         internal readonly string methodName;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        internal readonly IEnumerator Root;
         internal object waitingOn;
         internal float resumeAt;
         internal bool done;
@@ -56,7 +50,6 @@ namespace UnityEngine
         {
             this.owner = owner;
             this.methodName = methodName;
-            Root = routine;
             stack.Push(routine);
         }
     }
@@ -68,10 +61,10 @@ namespace UnityEngine
     {
         private static readonly List<GameObject> _objects = new List<GameObject>();
         private static readonly List<Coroutine> _coroutines = new List<Coroutine>();
-        private static readonly List<(Object obj, float at)> _pendingDestroy = new List<(Object, float)>();
+        private static readonly List<Object> _pendingDestroy = new List<Object>();
         private static readonly Dictionary<(Type, string), MethodInfo> _methods = new Dictionary<(Type, string), MethodInfo>();
 
-        /// <summary>Raised at the end of every Tick, after LateUpdate, with the unscaled delta time.</summary>
+        /// <summary>Raised at the end of every Tick, after LateUpdate, with the delta time.</summary>
         public static event Action<float> Ticked;
 
         /// <summary>
@@ -80,10 +73,8 @@ namespace UnityEngine
         /// </summary>
         public static void Tick(float deltaTime)
         {
-            Time.unscaledDeltaTime = deltaTime;
-            Time.deltaTime = deltaTime * Time.timeScale;
-            Time.unscaledTime += deltaTime;
-            Time.time += Time.deltaTime;
+            Time.deltaTime = deltaTime;
+            Time.time += deltaTime;
             Time.frameCount++;
 
             foreach (Behaviour b in ActiveBehaviours().Where(b => !b.started))
@@ -99,11 +90,11 @@ namespace UnityEngine
             SendToStarted("LateUpdate");
             Ticked?.Invoke(deltaTime);
 
-            var due = _pendingDestroy.Where(p => p.at <= Time.time).ToList();
-            _pendingDestroy.RemoveAll(p => p.at <= Time.time);
-            foreach (var p in due)
+            Object[] due = _pendingDestroy.ToArray();
+            _pendingDestroy.Clear();
+            foreach (Object o in due)
             {
-                DestroyNow(p.obj);
+                DestroyNow(o);
             }
         }
 
@@ -122,8 +113,7 @@ namespace UnityEngine
             _objects.Clear();
             _coroutines.Clear();
             _pendingDestroy.Clear();
-            Time.time = Time.deltaTime = Time.unscaledTime = Time.unscaledDeltaTime = 0f;
-            Time.timeScale = 1f;
+            Time.time = Time.deltaTime = 0f;
             Time.frameCount = 0;
             Resources.Clear();
             SceneManagement.SceneManager.Clear();
@@ -312,11 +302,11 @@ namespace UnityEngine
             }
         }
 
-        internal static void DestroyLater(Object obj, float delay)
+        internal static void DestroyLater(Object obj)
         {
             if (!Object.IsNull(obj))
             {
-                _pendingDestroy.Add((obj, Time.time + delay));
+                _pendingDestroy.Add(obj);
             }
         }
 

@@ -19,24 +19,13 @@ namespace UnityEngine
         public static Vector2 zero => new Vector2(0f, 0f);
         public static Vector2 one => new Vector2(1f, 1f);
 
-        public float sqrMagnitude => x * x + y * y;
-        public float magnitude => MathF.Sqrt(sqrMagnitude);
-
-        public static float SqrMagnitude(Vector2 v) => v.sqrMagnitude;
+        public static float SqrMagnitude(Vector2 v) => v.x * v.x + v.y * v.y;
 
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-        public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
-        public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-        public static Vector2 operator *(float d, Vector2 a) => a * d;
-        public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
-        public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 9.99999944E-11f;
-        public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0f);
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
 
-        public override bool Equals(object other) => other is Vector2 v && x.Equals(v.x) && y.Equals(v.y);
-        public override int GetHashCode() => HashCode.Combine(x, y);
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2})", x, y);
     }
 
@@ -52,10 +41,6 @@ namespace UnityEngine
             this.x = x;
             this.y = y;
             this.z = z;
-        }
-
-        public Vector3(float x, float y) : this(x, y, 0f)
-        {
         }
 
         public static Vector3 zero => new Vector3(0f, 0f, 0f);
@@ -84,7 +69,6 @@ namespace UnityEngine
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-        public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
         public static Vector3 operator *(float d, Vector3 a) => a * d;
         public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
@@ -128,8 +112,6 @@ namespace UnityEngine
             return v + q.w * t + Vector3.Cross(u, t);
         }
 
-        public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;
-        public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
 
         public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 
@@ -139,9 +121,7 @@ namespace UnityEngine
             return n > 0f ? new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n) : identity;
         }
 
-        public static Quaternion Euler(float x, float y, float z) => Axis(0, y) * Axis(1, x) * Axis(2, z);
-
-        public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
+        public static Quaternion Euler(Vector3 e) => Axis(0, e.y) * Axis(1, e.x) * Axis(2, e.z);
 
         // which: 0 = about Y, 1 = about X, 2 = about Z
         private static Quaternion Axis(int which, float degrees)
@@ -178,16 +158,14 @@ namespace UnityEngine
             return d < 0f ? d + 360f : d + 0f;
         }
 
-        public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
-
-        public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
+        public static Quaternion LookRotation(Vector3 forward)
         {
             Vector3 f = forward.normalized;
             if (f == Vector3.zero)
             {
                 return identity;
             }
-            Vector3 r = Vector3.Cross(upwards, f).normalized;
+            Vector3 r = Vector3.Cross(Vector3.up, f).normalized;
             if (r == Vector3.zero)
             {
                 r = Vector3.Cross(Vector3.forward, f).normalized;
@@ -214,8 +192,6 @@ namespace UnityEngine
             return new Quaternion((m02 + m20) / s, (m12 + m21) / s, 0.25f * s, (m10 - m01) / s);
         }
 
-        public override bool Equals(object other) => other is Quaternion q && x.Equals(q.x) && y.Equals(q.y) && z.Equals(q.z) && w.Equals(q.w);
-        public override int GetHashCode() => HashCode.Combine(x, y, z, w);
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F5}, {1:F5}, {2:F5}, {3:F5})", x, y, z, w);
     }
 
@@ -242,11 +218,6 @@ namespace UnityEngine
 
         public static Color white => new Color(1f, 1f, 1f, 1f);
 
-        public static bool operator ==(Color x, Color y) => x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
-        public static bool operator !=(Color x, Color y) => !(x == y);
-
-        public override bool Equals(object other) => other is Color c && this == c;
-        public override int GetHashCode() => HashCode.Combine(r, g, b, a);
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
     }
 
@@ -284,7 +255,6 @@ namespace UnityEngine
     /// <summary>Float helpers with Unity's semantics (e.g. RoundToInt rounds half to even).</summary>
     public static class Mathf
     {
-        public const float PI = MathF.PI;
         public const float Deg2Rad = MathF.PI / 180f;
         public const float Rad2Deg = 180f / MathF.PI;
 
@@ -295,9 +265,7 @@ namespace UnityEngine
         public static float Floor(float f) => MathF.Floor(f);
         public static int FloorToInt(float f) => (int)Math.Floor(f);
         public static int RoundToInt(float f) => (int)Math.Round(f);
-        public static float Min(float a, float b) => a < b ? a : b;
         public static int Min(int a, int b) => a < b ? a : b;
-        public static float Abs(float f) => MathF.Abs(f);
         public static float MoveTowards(float current, float target, float maxDelta)
             => MathF.Abs(target - current) <= maxDelta ? target : current + MathF.Sign(target - current) * maxDelta;
     }

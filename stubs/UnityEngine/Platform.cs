@@ -12,15 +12,9 @@ namespace UnityEngine
     {
         public static void Log(object message) => Console.Out.WriteLine(message);
 
-        public static void Log(object message, Object context) => Log(message);
-
         public static void LogWarning(object message) => Console.Error.WriteLine("[warning] " + message);
 
-        public static void LogWarning(object message, Object context) => LogWarning(message);
-
         public static void LogError(object message) => Console.Error.WriteLine("[error] " + message);
-
-        public static void LogError(object message, Object context) => LogError(message);
 
         public static void LogException(Exception exception) => Console.Error.WriteLine("[error] " + exception);
     }
@@ -104,35 +98,24 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public class TooltipAttribute : Attribute
     {
-        public readonly string tooltip;
-
         public TooltipAttribute(string tooltip)
         {
-            this.tooltip = tooltip;
         }
     }
 
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public class HeaderAttribute : Attribute
     {
-        public readonly string header;
-
         public HeaderAttribute(string header)
         {
-            this.header = header;
         }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class RangeAttribute : Attribute
     {
-        public readonly float min;
-        public readonly float max;
-
         public RangeAttribute(float min, float max)
         {
-            this.min = min;
-            this.max = max;
         }
     }
 
@@ -167,9 +150,7 @@ namespace UnityEngine.SceneManagement
 
         public string name { get; }
 
-        public bool isLoaded => SceneManager.IsLoaded(name);
-
-        public bool IsValid() => isLoaded;
+        public bool IsValid() => SceneManager.IsLoaded(name);
     }
 
     /// <summary>
@@ -178,7 +159,6 @@ namespace UnityEngine.SceneManagement
     /// </summary>
     public static class SceneManager
     {
-        internal const string DontDestroyOnLoadScene = "DontDestroyOnLoad";
         private const string FirstScene = "Untitled";
         private static readonly List<string> _loaded = new List<string> { FirstScene };
         private static string _active = FirstScene;

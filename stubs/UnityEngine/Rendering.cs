@@ -5,22 +5,22 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    /// <summary>A view into the world; projects points with a perspective of fieldOfView degrees.</summary>
+    /// <summary>A view into the world; projects points with a perspective of FieldOfView degrees.</summary>
     public class Camera : Behaviour
     {
-        public float fieldOfView = 60f;
+        private const float FieldOfView = 60f;
 
         public RenderTexture targetTexture { get; set; }
 
         public float aspect => (float)Screen.width / Screen.height;
 
         /// <summary>The first enabled camera tagged "MainCamera".</summary>
-        public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
+        public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.go.tag == "MainCamera");
 
         public Vector3 WorldToViewportPoint(Vector3 position)
         {
             Vector3 p = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-            float tan = MathF.Tan(fieldOfView * Mathf.Deg2Rad * 0.5f);
+            float tan = MathF.Tan(FieldOfView * Mathf.Deg2Rad * 0.5f);
             return p.z == 0f
                 ? new Vector3(0.5f, 0.5f, 0f)
                 : new Vector3(p.x / (p.z * tan * aspect) * 0.5f + 0.5f, p.y / (p.z * tan) * 0.5f + 0.5f, p.z);
@@ -35,12 +35,12 @@ namespace UnityEngine
     {
     }
 
-    /// <summary>Keeps the shader properties set on it.</summary>
+    /// <summary>Nothing is drawn, so shader properties are not kept.</summary>
     public class Material : Object
     {
-        private readonly Dictionary<string, float> _floats = new Dictionary<string, float>();
-
-        public void SetFloat(string name, float value) => _floats[name] = value;
+        public void SetFloat(string name, float value)
+        {
+        }
     }
 
     public class Sprite : Object
@@ -127,37 +127,31 @@ namespace UnityEngine
 
     public enum PlayMode
     {
-        StopSameLayer = 0,
         StopAll = 4,
     }
 
     public sealed class AnimationState
     {
-        public string name { get; internal set; }
-
         public float speed { get; set; } = 1f;
     }
 
-    /// <summary>Legacy animation component: records which clip plays and per-clip speeds.</summary>
+    /// <summary>Legacy animation component: keeps the clip and per-clip speeds; nothing is played.</summary>
     public class Animation : Behaviour
     {
         [NonSerialized] private readonly Dictionary<string, AnimationState> _states = new Dictionary<string, AnimationState>();
-        [NonSerialized] private string _playing;
 
         public AnimationClip clip { get; set; }
 
         public AnimationState this[string name]
-            => _states.TryGetValue(name, out AnimationState s) ? s : _states[name] = new AnimationState { name = name };
+            => _states.TryGetValue(name, out AnimationState s) ? s : _states[name] = new AnimationState();
 
-        public bool Play() => clip && Play(clip.name, PlayMode.StopSameLayer);
+        public bool Play() => clip;
 
-        public bool Play(string animation, PlayMode mode)
+        public bool Play(string animation, PlayMode mode) => true;
+
+        public void Stop()
         {
-            _playing = animation;
-            return true;
         }
-
-        public void Stop() => _playing = null;
     }
 
     /// <summary>State of an animator layer.</summary>
@@ -165,10 +159,9 @@ namespace UnityEngine
     {
         public int fullPathHash { get; internal set; }
         public float normalizedTime { get; internal set; }
-        public float length { get; internal set; }
     }
 
-    /// <summary>Script attached to animator states; gets state enter/update/exit.</summary>
+    /// <summary>Script attached to animator states; gets state enter and update.</summary>
     public abstract class StateMachineBehaviour : ScriptableObject
     {
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
@@ -178,20 +171,16 @@ namespace UnityEngine
         public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
         {
         }
-
-        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
-        {
-        }
     }
 
     /// <summary>
-    /// Animator without a controller graph: parameters are recorded, and Play, SetTrigger or a changed
-    /// SetBool enter a state named after the argument. A state lasts stateLength seconds at speed 1; its
-    /// StateMachineBehaviours (copied per animator from stateBehaviours) get enter, update and exit.
+    /// Animator without a controller graph: Play, SetTrigger or a changed SetBool enter a state named
+    /// after the argument, and enabling enters "Default". A state lasts one second; its
+    /// StateMachineBehaviours (copied per animator from stateBehaviours) get enter and update.
     /// </summary>
     public class Animator : Behaviour
     {
-        [NonSerialized] private readonly Dictionary<string, object> _parameters = new Dictionary<string, object>();
+        [NonSerialized] private readonly HashSet<string> _trueBools = new HashSet<string>();
         [NonSerialized] private StateMachineBehaviour[] _behaviours;
         [NonSerialized] private string _state;
         [NonSerialized] private float _normalizedTime;
@@ -200,27 +189,15 @@ namespace UnityEngine
         /// <summary>Stand-in only: the behaviours on the controller's states.</summary>
         public List<StateMachineBehaviour> stateBehaviours = new List<StateMachineBehaviour>();
 
-        /// <summary>Stand-in only: how long each state lasts, in seconds at speed 1.</summary>
-        public float stateLength = 1f;
-
-        /// <summary>Stand-in only: the controller's default state, entered each time the animator is enabled.</summary>
-        public string defaultState = "Default";
-
-        public float speed { get; set; } = 1f;
-
         private void OnEnable()
         {
             Rebind();
-            Enter(defaultState, 0f);
+            Enter("Default", 0f);
         }
-
-        public bool GetBool(string name) => _parameters.TryGetValue(name, out object v) && v is bool b && b;
 
         public void SetBool(string name, bool value)
         {
-            bool changed = GetBool(name) != value;
-            _parameters[name] = value;
-            if (changed)
+            if (value ? _trueBools.Add(name) : _trueBools.Remove(name))
             {
                 Enter(name, 0f);
             }
@@ -244,7 +221,7 @@ namespace UnityEngine
 
         public void Rebind()
         {
-            _parameters.Clear();
+            _trueBools.Clear();
             _state = null;
             _exited = true;
         }
@@ -253,7 +230,6 @@ namespace UnityEngine
         {
             fullPathHash = _state == null ? 0 : _state.StartsWith("#") ? int.Parse(_state.Substring(1)) : Hash(_state),
             normalizedTime = _normalizedTime,
-            length = stateLength,
         };
 
         public T[] GetBehaviours<T>() where T : StateMachineBehaviour => Behaviours().OfType<T>().ToArray();
@@ -263,7 +239,6 @@ namespace UnityEngine
 
         private void Enter(string state, float normalizedTime)
         {
-            ExitState();
             _state = state;
             _normalizedTime = normalizedTime;
             _exited = false;
@@ -274,36 +249,19 @@ namespace UnityEngine
             }
         }
 
-        private void ExitState()
-        {
-            if (_exited)
-            {
-                return;
-            }
-            _exited = true;
-            AnimatorStateInfo info = GetCurrentAnimatorStateInfo(0);
-            foreach (StateMachineBehaviour b in Behaviours())
-            {
-                b.OnStateExit(this, info, 0);
-            }
-        }
-
         private void Update()
         {
             if (_exited)
             {
                 return;
             }
-            _normalizedTime += stateLength > 0f ? Time.deltaTime * speed / stateLength : 1f;
+            _normalizedTime += Time.deltaTime;
             AnimatorStateInfo info = GetCurrentAnimatorStateInfo(0);
             foreach (StateMachineBehaviour b in Behaviours())
             {
                 b.OnStateUpdate(this, info, 0);
             }
-            if (_normalizedTime >= 1f)
-            {
-                ExitState();
-            }
+            _exited = _normalizedTime >= 1f;
         }
 
         private static int Hash(string s)

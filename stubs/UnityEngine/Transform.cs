@@ -39,13 +39,7 @@ namespace UnityEngine
 
         public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
 
-        public Vector3 up => rotation * Vector3.up;
-
         public Transform parent { get => parentRef; set => SetParent(value, true); }
-
-        public Transform root => parentRef is null ? this : parentRef.root;
-
-        public int childCount => children.Count;
 
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
 
@@ -109,8 +103,6 @@ namespace UnityEngine
             return false;
         }
 
-        public Transform GetChild(int index) => children[index];
-
         /// <summary>Finds a descendant by name or by a "child/grandchild" path.</summary>
         public Transform Find(string n)
         {
@@ -125,8 +117,6 @@ namespace UnityEngine
             }
             return t;
         }
-
-        public void LookAt(Transform target) => LookAt(target.position);
 
         public void LookAt(Vector3 worldPosition)
         {

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine UI (UnityEngine.UI, UnityEngine.Events, UnityEngine.EventSystems): widgets that keep their state.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -22,8 +23,6 @@ namespace UnityEngine
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-
-    public delegate void UnityAction<T0>(T0 arg0);
 
     /// <summary>Runtime listeners (not copied by Instantiate, like Unity's non-persistent calls).</summary>
     [Serializable]
@@ -96,7 +95,7 @@ namespace UnityEngine.UI
         {
             for (Transform t = transform; t != null; t = t.parent)
             {
-                foreach (CanvasGroup g in t.GetComponents<CanvasGroup>())
+                foreach (CanvasGroup g in t.go.components.OfType<CanvasGroup>())
                 {
                     if (g.enabled && !g.interactable)
                     {
@@ -115,7 +114,7 @@ namespace UnityEngine.UI
         {
         }
 
-        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+        public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
     }
 
     public class Slider : Selectable

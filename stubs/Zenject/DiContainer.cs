@@ -8,12 +8,6 @@ using Object = UnityEngine.Object;
 
 namespace Zenject
 {
-    internal enum BindScope
-    {
-        Transient,
-        Single
-    }
-
     internal enum BindSource
     {
         NewObject,
@@ -30,9 +24,8 @@ namespace Zenject
         public object Id;
         public Type Concrete;
         public BindSource Source;
-        public BindScope Scope;
+        public bool Single;
         public object Instance;
-        public bool NonLazy;
     }
 
     /// <summary>
@@ -59,7 +52,7 @@ namespace Zenject
 
         public DiContainer()
         {
-            BindInstance(this);
+            Bind<DiContainer>().FromInstance(this);
         }
 
         #region Binding
@@ -82,37 +75,13 @@ namespace Zenject
             return binder;
         }
 
-        public ConcreteIdBinderGeneric<TContract> BindInstance<TContract>(TContract instance)
-        {
-            return Bind<TContract>().FromInstance(instance);
-        }
-
         /// <summary>
         /// Binds one shared TFactory; its Create builds TValue through this container.
         /// </summary>
-        public ConcreteIdBinderGeneric<TFactory> BindFactory<TValue, TFactory>() where TFactory : Factory<TValue>
-        {
-            return Bind<TFactory>().AsSingle();
-        }
-
         public ConcreteIdBinderGeneric<TFactory> BindFactory<TParam1, TParam2, TValue, TFactory>()
             where TFactory : Factory<TParam1, TParam2, TValue>
         {
             return Bind<TFactory>().AsSingle();
-        }
-
-        /// <summary>
-        /// Creates the object of every NonLazy binding. Call once all bindings are in.
-        /// </summary>
-        public void ResolveRoots()
-        {
-            foreach (var binding in _bindings.ToList())
-            {
-                if (binding.NonLazy)
-                {
-                    GetInstance(binding, "resolving roots");
-                }
-            }
         }
 
         #endregion
@@ -121,27 +90,14 @@ namespace Zenject
 
         public T Resolve<T>()
         {
-            return (T)Resolve(typeof(T));
-        }
-
-        public object Resolve(Type contract)
-        {
-            TryResolveValue(contract, null, false, new List<ExtraArg>(), "Resolve", out var value);
-            return value;
+            TryResolveValue(typeof(T), null, false, new List<ExtraArg>(), "Resolve", out var value);
+            return (T)value;
         }
 
         public T ResolveId<T>(object id)
         {
             TryResolveValue(typeof(T), id, false, new List<ExtraArg>(), "ResolveId", out var value);
             return (T)value;
-        }
-
-        /// <summary>
-        /// Returns null when nothing is bound to T.
-        /// </summary>
-        public T TryResolve<T>() where T : class
-        {
-            return TryResolveValue(typeof(T), null, true, new List<ExtraArg>(), "TryResolve", out var value) ? (T)value : null;
         }
 
         private bool TryResolveValue(Type type, object id, bool optional, List<ExtraArg> args, string context, out object value)
@@ -192,7 +148,7 @@ namespace Zenject
                 return binding.Instance;
             }
 
-            bool single = binding.Scope == BindScope.Single;
+            bool single = binding.Single;
             if (single && _singletons.TryGetValue(binding.Concrete, out var shared))
             {
                 return shared;
@@ -230,28 +186,14 @@ namespace Zenject
 
         #region Instantiating
 
-        public T Instantiate<T>()
-        {
-            return (T)Instantiate(typeof(T));
-        }
-
-        public T Instantiate<T>(IEnumerable<object> extraArgs)
-        {
-            return (T)Instantiate(typeof(T), extraArgs);
-        }
-
         /// <summary>
         /// Builds a new object: the constructor with most parameters (or the [Inject] one), then
-        /// [Inject] fields, properties and methods. Extra args are matched by type first.
-        /// A component type gets a new game object, injected before it wakes.
+        /// [Inject] fields, properties and methods. A component type gets a new game object,
+        /// injected before it wakes.
         /// </summary>
-        public object Instantiate(Type concreteType, IEnumerable<object> extraArgs = null)
+        public T Instantiate<T>()
         {
-            var args = (extraArgs ?? Enumerable.Empty<object>())
-                .Where(a => a != null)
-                .Select(a => new ExtraArg { Type = a.GetType(), Value = a })
-                .ToList();
-            return Create(concreteType, args, null);
+            return (T)Create(typeof(T), new List<ExtraArg>(), null);
         }
 
         internal object InstantiateExplicit(Type concreteType, Type[] argTypes, object[] argValues)
@@ -260,45 +202,25 @@ namespace Zenject
             return Create(concreteType, args, null);
         }
 
-        public GameObject InstantiatePrefab(Object prefab)
-        {
-            return InstantiatePrefab(prefab, null);
-        }
-
         /// <summary>
         /// Clones the prefab under the parent and injects every MonoBehaviour of the clone before
         /// it wakes up.
         /// </summary>
         public GameObject InstantiatePrefab(Object prefab, Transform parentTransform)
         {
-            return InstantiatePrefabCore(prefab, parentTransform, null, new List<ExtraArg>(), out _);
-        }
-
-        public T InstantiatePrefabForComponent<T>(Object prefab)
-        {
-            return InstantiatePrefabForComponent<T>(prefab, null, null);
-        }
-
-        public T InstantiatePrefabForComponent<T>(Object prefab, Transform parentTransform)
-        {
-            return InstantiatePrefabForComponent<T>(prefab, parentTransform, null);
+            return InstantiatePrefabCore(prefab, parentTransform, null, out _);
         }
 
         /// <summary>
-        /// Like InstantiatePrefab, returning the clone's T (the root's first); extra args go to that T.
+        /// Like InstantiatePrefab, returning the clone's T (the root's first).
         /// </summary>
-        public T InstantiatePrefabForComponent<T>(Object prefab, Transform parentTransform, IEnumerable<object> extraArgs)
+        public T InstantiatePrefabForComponent<T>(Object prefab, Transform parentTransform)
         {
-            var args = (extraArgs ?? Enumerable.Empty<object>())
-                .Where(a => a != null)
-                .Select(a => new ExtraArg { Type = a.GetType(), Value = a })
-                .ToList();
-            InstantiatePrefabCore(prefab, parentTransform, typeof(T), args, out var main);
+            InstantiatePrefabCore(prefab, parentTransform, typeof(T), out var main);
             return (T)(object)main;
         }
 
-        private GameObject InstantiatePrefabCore(Object prefab, Transform parent, Type mainType, List<ExtraArg> args,
-            out Component main)
+        private GameObject InstantiatePrefabCore(Object prefab, Transform parent, Type mainType, out Component main)
         {
             GameObject source = prefab as GameObject;
             if (source == null && prefab is Component prefabComponent)
@@ -334,10 +256,9 @@ namespace Zenject
             {
                 if (component is MonoBehaviour)
                 {
-                    InjectMembers(component, component == main ? args : new List<ExtraArg>());
+                    InjectMembers(component, new List<ExtraArg>());
                 }
             }
-            CheckAllUsed(args, clone.name);
 
             if (wasActive)
             {
@@ -534,13 +455,7 @@ namespace Zenject
         /// </summary>
         public ConcreteIdBinderGeneric<TContract> AsSingle()
         {
-            Binding.Scope = BindScope.Single;
-            return this;
-        }
-
-        public ConcreteIdBinderGeneric<TContract> AsTransient()
-        {
-            Binding.Scope = BindScope.Transient;
+            Binding.Single = true;
             return this;
         }
 
@@ -560,13 +475,5 @@ namespace Zenject
             return this;
         }
 
-        /// <summary>
-        /// The object is created by DiContainer.ResolveRoots instead of on first use.
-        /// </summary>
-        public ConcreteIdBinderGeneric<TContract> NonLazy()
-        {
-            Binding.NonLazy = true;
-            return this;
-        }
     }
 }

@@ -4,19 +4,6 @@ using System;
 namespace Zenject
 {
     /// <summary>
-    /// Builds a TValue through the container (constructor and [Inject] members resolved from the bindings).
-    /// </summary>
-    public class Factory<TValue>
-    {
-        [Inject] private DiContainer _container;
-
-        public virtual TValue Create()
-        {
-            return (TValue)_container.InstantiateExplicit(typeof(TValue), new Type[0], new object[0]);
-        }
-    }
-
-    /// <summary>
     /// Builds a TValue from two arguments, matched by type to its constructor parameters or [Inject]
     /// members; everything else comes from the bindings.
     /// </summary>

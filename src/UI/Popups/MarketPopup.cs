@@ -71,10 +71,6 @@ namespace Zaltanix.IdleMarket.UI.Popups
         /// </summary>
         public virtual void Dispose()
         {
-            if (_closeButton != null)
-            {
-                _closeButton.onClick.RemoveListener(Close);
-            }
         }
     }
 }

@@ -38,7 +38,6 @@ namespace Zaltanix.IdleMarket.UI.Popups
         public override void Dispose()
         {
             base.Dispose();
-            _watchButton.onClick.RemoveListener(OnWatchButtonClicked);
             StopWaitingForVideo();
             if (!_isRewarded)
             {

@@ -12,15 +12,8 @@ namespace Zaltanix.Core.Analytics
             Fatal
         }
 
-        public readonly string type;
-        public readonly ESeverity severity;
-        public readonly string message;
-
         public ErrorEvent(string type, ESeverity severity, string message)
         {
-            this.type = type;
-            this.severity = severity;
-            this.message = message;
         }
     }
 }

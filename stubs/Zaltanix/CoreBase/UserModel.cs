@@ -1,7 +1,6 @@
 // Stand-in for zaltanix.corebase.user: the player's account as the game server keeps it.
 using System;
 using System.Collections.Generic;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Zaltanix.Core.Game.Base.Model.Quests;
 using Zaltanix.Core.Game.Base.Warehouses;
@@ -43,8 +42,7 @@ namespace zaltanix.corebase.user
     {
         [Inject(Id = "localplayer")] private UserModel _user;
         [Inject] private CallFactory _callFactory;
-        [Inject(Id = "localplayer", Optional = true)] private IGameDynamicModel _dynamicModel;
-        [Inject(Optional = true)] private IWarehouse<QuestGroup> _questGroups;
+        [Inject] private IWarehouse<QuestGroup> _questGroups;
 
         public int GetResourceAmount(string id)
         {
@@ -60,12 +58,10 @@ namespace zaltanix.corebase.user
             var call = _callFactory.Create<CallLogin>();
             call.Call(reply =>
             {
-                if (call.dynamic != null && _dynamicModel != null)
-                    JsonConvert.PopulateObject(call.dynamic.ToString(), _dynamicModel);
-                foreach (var group in call.quest_groups ?? new JArray())
+                foreach (var group in call.quest_groups)
                 {
                     var template = group["template"].ToObject<QuestGroupStaticModel>();
-                    _questGroups?.Register(template.id, new QuestGroup(template, group["data"].ToObject<QuestGroupDynamicModel>()));
+                    _questGroups.Register(template.id, new QuestGroup(template, group["data"].ToObject<QuestGroupDynamicModel>()));
                 }
                 onSuccess?.Invoke();
             }, reply => onError?.Invoke(reply.errorCode));
@@ -73,14 +69,14 @@ namespace zaltanix.corebase.user
     }
 
     /// <summary>
-    /// Signs in: the reply's "player" fills the local player model; "dynamic" holds the game data,
-    /// "quest_groups" each group's template and the player's quests of it.
+    /// Signs in: the reply's "player" fills the local player model, "dynamic" the local game data;
+    /// "quest_groups" holds each group's template and the player's quests of it.
     /// </summary>
     public class CallLogin : CallBase
     {
         [Inject] public coreserver.CoreServerSettings serverSettings;
         [Inject(Id = "localplayer")] public UserModel player;
-        public JObject dynamic;
+        [Inject(Id = "localplayer")] public IGameDynamicModel dynamic;
         public JArray quest_groups;
 
         [Inject]

@@ -85,40 +85,23 @@ namespace zaltanix.coreserver.calls
 
         static ServerConnection()
         {
+            Engine.Ticked += Flush;
             // Calls still waiting when the engine resets belong to the forgotten scene.
-            Engine.Resetting += () =>
-            {
-                _pending.Clear();
-                Engine.Ticked -= Flush;
-            };
+            Engine.Resetting += _pending.Clear;
         }
 
         public static void Send(CallBase call, Action<CallBase> onSuccess, Action<CallBase> onError)
         {
             _pending.Enqueue((call, onSuccess, onError));
-            Engine.Ticked -= Flush;
-            Engine.Ticked += Flush;
         }
 
         private static void Flush(float deltaTime)
         {
-            Engine.Ticked -= Flush;
             // Calls sent from a callback wait for the next tick.
-            var count = _pending.Count;
-            try
+            for (var count = _pending.Count; count > 0; count--)
             {
-                for (var i = 0; i < count; i++)
-                {
-                    var (call, ok, fail) = _pending.Dequeue();
-                    call.Deliver(GameServer.Default, ok, fail);
-                }
-            }
-            finally
-            {
-                if (_pending.Count > 0)
-                {
-                    Engine.Ticked += Flush;
-                }
+                var (call, ok, fail) = _pending.Dequeue();
+                call.Deliver(GameServer.Default, ok, fail);
             }
         }
     }

@@ -11,7 +11,6 @@ namespace zaltanix
         public const int BadRequest = 3;
         public const int NotFound = 4;
         public const int NotEnoughResources = 5;
-        public const int AlreadyClaimed = 6;
         public const int NothingToClaim = 7;
         /// <summary>
         /// The requested save does not exist on the server.

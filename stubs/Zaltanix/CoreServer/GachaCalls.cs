@@ -1,6 +1,6 @@
 // Stand-in for zaltanix.coreserver.calls.gachas: the gacha spin call and its prizes.
 using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
+using zaltanix.corebase;
 using zaltanix.corebase.user;
 using Zenject;
 
@@ -16,8 +16,8 @@ namespace zaltanix.coreserver.calls.gachas
     }
 
     /// <summary>
-    /// Buys a gacha spin with gems; the reply holds the prizes, the account and the changed
-    /// researches ("dynamic").
+    /// Buys a gacha spin with gems; the reply holds the prizes, the account ("player") and the
+    /// changed researches ("dynamic", populated into the local game data).
     /// </summary>
     public class CallGachaSpin : CallBase
     {
@@ -25,7 +25,7 @@ namespace zaltanix.coreserver.calls.gachas
         [Inject(Id = "localplayer")] public UserModel player;
 
         public GachaPrizesModel[] prizes;
-        public JObject dynamic;
+        [Inject(Id = "localplayer")] public IGameDynamicModel dynamic;
 
         [JsonIgnore] public string SpinId { set => AddParameter("spin_id", value); }
 

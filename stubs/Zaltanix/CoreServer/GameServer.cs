@@ -9,7 +9,6 @@ using zaltanix.corebase;
 using zaltanix.corebase.user;
 using zaltanix.coreserver.calls.gachas;
 using zaltanix.coreserver.calls.quests;
-using zaltanix.coreserver.controllers;
 using zaltanix.inapp;
 
 namespace zaltanix.coreserver
@@ -34,11 +33,10 @@ namespace zaltanix.coreserver
         public static int VipGems = 5;
 
         private static GameServer _default;
-        private static bool _defaultSet;
 
         /// <summary>
-        /// The server calls go to; unless set, the one keeping its files in IDLEMARKET_SERVER_DIR
-        /// (or the temp dir) as that setting is now. Setting null goes back to that.
+        /// The server calls go to: the one keeping its files in IDLEMARKET_SERVER_DIR (or the temp
+        /// dir) as that setting is now. Setting null makes the next one read its files afresh.
         /// </summary>
         public static GameServer Default
         {
@@ -46,15 +44,11 @@ namespace zaltanix.coreserver
             {
                 var folder = Environment.GetEnvironmentVariable("IDLEMARKET_SERVER_DIR")
                              ?? Path.Combine(Path.GetTempPath(), "idlemarket-server");
-                if (!_defaultSet && _default?._folder != folder)
+                if (_default?._folder != folder)
                     _default = new GameServer(folder);
                 return _default;
             }
-            set
-            {
-                _default = value;
-                _defaultSet = value != null;
-            }
+            set => _default = value;
         }
 
         private readonly string _folder;
@@ -62,7 +56,7 @@ namespace zaltanix.coreserver
         private readonly Random _random = new Random();
         private StaticData _data;
 
-        public GameServer(string folder)
+        private GameServer(string folder)
         {
             _folder = folder;
         }
@@ -144,9 +138,8 @@ namespace zaltanix.coreserver
 
         private JObject SaveData(Account account, IReadOnlyDictionary<string, string> parameters)
         {
-            var time = int.TryParse(parameters.GetValueOrDefault("data_time"), out var t) ? t : ServerTimeController.Timestamp;
             account.saves[Get(parameters, "data_name")] = Get(parameters, "body");
-            account.player.data_save_time = time;
+            account.player.data_save_time = int.Parse(Get(parameters, "data_time"));
             return new JObject();
         }
 
@@ -203,8 +196,7 @@ namespace zaltanix.coreserver
             if (!account.researches.TryGetValue(data.id, out var research))
                 account.researches[data.id] = research = new Research { templateId = data.id };
             research.tokens += tokens;
-            while (research.level < data.max_level && research.level < data.TokensNeeded.Length
-                   && research.tokens >= (int)data.TokensNeeded[research.level])
+            while (research.level < data.max_level && research.tokens >= (int)data.TokensNeeded[research.level])
             {
                 research.tokens -= (int)data.TokensNeeded[research.level];
                 research.level++;
@@ -222,7 +214,7 @@ namespace zaltanix.coreserver
         {
             var questId = Get(parameters, "quest_id");
             if (!account.quests.TryGetValue(questId, out var quest))
-                throw new ServerError(account.claimed_quests.Contains(questId) ? ErrorCodes.AlreadyClaimed : ErrorCodes.NotFound);
+                throw new ServerError(ErrorCodes.NotFound);
             if (!Data.quests.TryGetValue(quest.template_id, out var template))
                 throw new ServerError(ErrorCodes.NotFound);
 
@@ -232,7 +224,6 @@ namespace zaltanix.coreserver
             }
 
             account.quests.Remove(questId);
-            account.claimed_quests.Add(questId);
             return new JObject();
         }
 
@@ -341,12 +332,7 @@ namespace zaltanix.coreserver
             File.WriteAllText(PathOf(session), JsonConvert.SerializeObject(account, Formatting.Indented));
         }
 
-        private string PathOf(string session)
-        {
-            foreach (var c in Path.GetInvalidFileNameChars())
-                session = session.Replace(c, '_');
-            return Path.Combine(_folder, session + ".json");
-        }
+        private string PathOf(string session) => Path.Combine(_folder, session + ".json");
 
         private class ServerError : Exception
         {
@@ -364,7 +350,6 @@ namespace zaltanix.coreserver
             public Dictionary<string, string> saves = new Dictionary<string, string>();
             public Dictionary<string, Research> researches = new Dictionary<string, Research>();
             public Dictionary<string, QuestDynamicModel> quests = new Dictionary<string, QuestDynamicModel>();
-            public List<string> claimed_quests = new List<string>();
             public List<int> pending_vip_gems = new List<int>();
         }
 

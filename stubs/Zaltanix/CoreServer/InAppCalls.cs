@@ -1,6 +1,6 @@
 // Stand-in for zaltanix.coreserver.calls.inapp: the in-app purchase validation call.
 using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
+using zaltanix.corebase;
 using zaltanix.corebase.user;
 using Zenject;
 
@@ -8,7 +8,7 @@ namespace zaltanix.coreserver.calls.inapp
 {
     /// <summary>
     /// Asks the server to validate an in-app purchase. result: 1 paid, 0 or -1 cancelled, 2 failed;
-    /// a paid research comes back in "dynamic".
+    /// a paid research comes back in "dynamic", populated into the local game data.
     /// </summary>
     public class CallInApp : CallBase
     {
@@ -16,7 +16,7 @@ namespace zaltanix.coreserver.calls.inapp
         [Inject(Id = "localplayer")] public UserModel player;
 
         public int result;
-        public JObject dynamic;
+        [Inject(Id = "localplayer")] public IGameDynamicModel dynamic;
 
         [JsonIgnore] public string Sku { set => AddParameter("sku", value); }
         [JsonIgnore] public string Placement { set => AddParameter("placement", value); }

@@ -17,7 +17,6 @@ namespace zaltanix.coreserver.controllers
         /// </summary>
         public class SecondElapsedEvent : IMessageBusEvent
         {
-            public int timestamp;
         }
 
         /// <summary>
@@ -68,7 +67,7 @@ namespace zaltanix.coreserver.controllers
             if (now == _lastTimestamp)
                 return;
             _lastTimestamp = now;
-            _messageBus.Notify(new SecondElapsedEvent { timestamp = now });
+            _messageBus.Notify(new SecondElapsedEvent());
         }
     }
 }

@@ -16,7 +16,7 @@ namespace Zaltanix.Frameworks.Assertion.Systems
     {
         public bool IsNotEqual(object value, object other, string message, EErrorMode mode = EErrorMode.LogErrorOnly)
         {
-            if (!AreEqual(value, other))
+            if (IsNull(value) ? !IsNull(other) : !Equals(value, other))
             {
                 return true;
             }
@@ -25,14 +25,6 @@ namespace Zaltanix.Frameworks.Assertion.Systems
         }
 
         // A destroyed Unity object counts as null.
-        private static bool AreEqual(object value, object other)
-        {
-            if (IsNull(value) || IsNull(other))
-            {
-                return IsNull(value) && IsNull(other);
-            }
-            return Equals(value, other);
-        }
 
         private static bool IsNull(object value)
         {

@@ -1,9 +1,7 @@
-// Stand-in for zaltanix.inapp: in-app items, the device store (billing) and purchases; nothing is ever paid.
+// Stand-in for zaltanix.inapp: in-app items, the device store (billing) and purchases, which the server answers unpaid.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using Newtonsoft.Json;
-using zaltanix.corebase;
 using zaltanix.coreserver;
 using zaltanix.coreserver.calls;
 using zaltanix.coreserver.calls.inapp;
@@ -70,23 +68,17 @@ namespace zaltanix.inapp
     public class InAppSystem
     {
         [Inject] private CallFactory _callFactory;
-        [Inject(Id = "localplayer", Optional = true)] private IGameDynamicModel _dynamicModel;
 
         /// <summary>
-        /// onFinished always runs; a failed call reports result 2. Granted researches are populated
-        /// into the local player's game data first.
+        /// onFinished always runs; a failed call reports result 2. The reply has put granted
+        /// researches into the local player's game data first.
         /// </summary>
         public void Purchase(InAppStaticModel inApp, string placement, Action<CallInApp> onFinished)
         {
             var call = _callFactory.Create<CallInApp>();
             call.Sku = inApp.sku;
             call.Placement = placement;
-            call.Call(reply =>
-            {
-                if (call.dynamic != null && _dynamicModel != null)
-                    JsonConvert.PopulateObject(call.dynamic.ToString(), _dynamicModel);
-                onFinished?.Invoke(call);
-            }, reply =>
+            call.Call(reply => onFinished?.Invoke(call), reply =>
             {
                 call.result = 2;
                 onFinished?.Invoke(call);

@@ -1,5 +1,4 @@
 // Stand-in for zaltanix.kernel (the maker's boot kernel): runs the start-up tasks one after another.
-using System;
 using System.Collections.Generic;
 using zaltanix.taskmanager;
 using Zenject;
@@ -22,7 +21,6 @@ namespace zaltanix.kernel
     {
         private readonly DiContainer _container;
         private readonly KernelSettings _settings;
-        private Action _onFinished;
         private int _index = -1;
 
         public Kernel(DiContainer container, KernelSettings settings)
@@ -31,18 +29,10 @@ namespace zaltanix.kernel
             _settings = settings;
         }
 
-        /// <summary>The task running now, or null before Run and after the last one.</summary>
-        public Task CurrentTask { get; private set; }
-
         public bool IsFinished { get; private set; }
 
-        public void Run(Action onFinished = null)
+        public void Run()
         {
-            if (_index >= 0)
-            {
-                throw new InvalidOperationException("The kernel is already running");
-            }
-            _onFinished = onFinished;
             StartNext();
         }
 
@@ -51,14 +41,12 @@ namespace zaltanix.kernel
             _index++;
             if (_index >= _settings.tasks.Count)
             {
-                CurrentTask = null;
                 IsFinished = true;
-                _onFinished?.Invoke();
                 return;
             }
-            CurrentTask = _settings.tasks[_index];
-            _container.Inject(CurrentTask);
-            CurrentTask.Start(task => StartNext());
+            var task = _settings.tasks[_index];
+            _container.Inject(task);
+            task.Start(done => StartNext());
         }
     }
 }

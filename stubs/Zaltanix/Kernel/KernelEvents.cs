@@ -21,12 +21,10 @@ namespace zaltanix.kernel
             Other
         }
 
-        public readonly LoginErrorEventCode code;
         public readonly int errorCode;
 
         public LoginErrorEvent(LoginErrorEventCode code, int errorCode)
         {
-            this.code = code;
             this.errorCode = errorCode;
         }
     }

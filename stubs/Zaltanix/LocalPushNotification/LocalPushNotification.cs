@@ -20,24 +20,16 @@ namespace zaltanix.localpushnotification
     /// </summary>
     public class PendingNotification
     {
-        public readonly string title;
         public readonly string subtitle;
-        public readonly string ticker;
         public readonly string trackingType;
         public readonly double delay;
-        public readonly int id;
-        public readonly bool repeat;
 
         public PendingNotification(string title, string subtitle, string ticker, string trackingType, double delay,
             int id, bool repeat)
         {
-            this.title = title;
             this.subtitle = subtitle;
-            this.ticker = ticker;
             this.trackingType = trackingType;
             this.delay = delay;
-            this.id = id;
-            this.repeat = repeat;
         }
     }
 

@@ -61,10 +61,6 @@ namespace Zaltanix.Messaging
 
         public void Notify<T>(T busEvent) where T : IMessageBusEvent
         {
-            if (busEvent == null)
-            {
-                return;
-            }
             foreach (var subscription in _subscriptions.ToArray())
             {
                 if (!subscription.Removed && subscription.EventType.IsInstanceOfType(busEvent))

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace Zaltanix.Core.Game.Base.Warehouses
 {
     /// <summary>
-    /// Objects registered by id, enumerated in registration order.
+    /// Objects registered by id; enumerating gives every registered object.
     /// </summary>
     public interface IWarehouse<T> : IEnumerable<T>
     {
@@ -22,31 +22,23 @@ namespace Zaltanix.Core.Game.Base.Warehouses
     public class Warehouse<T> : IWarehouse<T> where T : class
     {
         private readonly Dictionary<string, T> _items = new Dictionary<string, T>();
-        private readonly List<string> _order = new List<string>();
 
         public T Find(string id)
         {
-            return id != null && _items.TryGetValue(id, out var item) ? item : null;
+            return _items.TryGetValue(id, out var item) ? item : null;
         }
 
         public void Register(string id, T item)
         {
-            if (!_items.ContainsKey(id))
-                _order.Add(id);
             _items[id] = item;
         }
 
         public void Unregister(string id)
         {
-            if (_items.Remove(id))
-                _order.Remove(id);
+            _items.Remove(id);
         }
 
-        public IEnumerator<T> GetEnumerator()
-        {
-            foreach (var id in _order.ToArray())
-                yield return _items[id];
-        }
+        public IEnumerator<T> GetEnumerator() => _items.Values.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }

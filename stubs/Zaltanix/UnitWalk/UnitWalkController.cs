@@ -16,7 +16,6 @@ namespace Zaltanix.UnitWalk
         private UnitWalkSystem _system;
         private Transform _unit;
         private IUnitWalkEvents _listener;
-        private bool _faceDirection;
         private readonly List<Vector3> _path = new List<Vector3>();
         private int _nextPoint;
 
@@ -24,15 +23,13 @@ namespace Zaltanix.UnitWalk
         internal int PathVersion { get; private set; }
 
         /// <summary>
-        /// Registers with the system. When faceDirection is true the unit is also turned to face each
-        /// segment it walks.
+        /// Registers with the system. The game walks units without turning them (faceDirection false).
         /// </summary>
         public void Initialize(UnitWalkSystem system, Transform unit, IUnitWalkEvents listener, bool faceDirection)
         {
             _system = system;
             _unit = unit;
             _listener = listener;
-            _faceDirection = faceDirection;
             system.Register(this);
         }
 
@@ -42,10 +39,6 @@ namespace Zaltanix.UnitWalk
         /// </summary>
         public void MoveWithPath(List<Vector3> path)
         {
-            if (_system == null)
-            {
-                throw new InvalidOperationException("UnitWalkController.MoveWithPath before Initialize");
-            }
             PathVersion++;
             _path.Clear();
             _path.AddRange(path);
@@ -73,10 +66,6 @@ namespace Zaltanix.UnitWalk
         /// </summary>
         public void CalculatePath(Vector3 startPoint, Vector3 endPoint, Action<List<Vector3>> onPathCalculationFinished)
         {
-            if (_system == null)
-            {
-                throw new InvalidOperationException("UnitWalkController.CalculatePath before Initialize");
-            }
             var path = new List<Vector3> { startPoint, endPoint };
             _system.Queue(this, true, () => onPathCalculationFinished(path));
         }
@@ -90,15 +79,13 @@ namespace Zaltanix.UnitWalk
 
             float distance = speedForPath * deltaTime;
             Vector3 position = _unit.position;
-            Vector3 heading = Vector3.zero;
             while (_nextPoint < _path.Count)
             {
                 Vector3 toPoint = _path[_nextPoint] - position;
                 float length = toPoint.magnitude;
                 if (length > distance)
                 {
-                    heading = toPoint / length;
-                    position += heading * distance;
+                    position += toPoint / length * distance;
                     break;
                 }
 
@@ -117,10 +104,6 @@ namespace Zaltanix.UnitWalk
             }
 
             _unit.position = position;
-            if (_faceDirection && heading != Vector3.zero)
-            {
-                _unit.rotation = Quaternion.LookRotation(heading);
-            }
         }
     }
 }

@@ -35,12 +35,8 @@ namespace Zaltanix.UnitWalk
         private List<PendingEvent> _events = new List<PendingEvent>();
         private bool _finished;
 
-        /// <summary>Time given to Initialize.</summary>
-        public float StartTime { get; private set; }
-
         public void Initialize(float time)
         {
-            StartTime = time;
             _finished = false;
         }
 

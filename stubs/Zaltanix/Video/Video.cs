@@ -1,4 +1,4 @@
-// Stand-in for zaltanix.video: rewarded video ads; every video plays at once and rewards.
+// Stand-in for zaltanix.video: rewarded video ads; a video is always available, plays at once and rewards.
 using zaltanix.video.events;
 using Zaltanix.Messaging;
 
@@ -9,11 +9,6 @@ namespace zaltanix.video
     /// </summary>
     public class VideoAdSystem
     {
-        /// <summary>
-        /// Whether a video can be shown.
-        /// </summary>
-        public static bool Available = true;
-
         private readonly IMessageBus _messageBus;
 
         public VideoAdSystem(IMessageBus messageBus)
@@ -23,21 +18,15 @@ namespace zaltanix.video
 
         public bool IsVideoAvailable()
         {
-            return Available;
+            return true;
         }
 
         /// <summary>
         /// Plays a video to its end at once: sends OpenedVideo, StartedVideo, RewardedVideo,
-        /// EndedVideo and ClosedVideo; with no video available only FailedVideo.
+        /// EndedVideo and ClosedVideo.
         /// </summary>
         public void ShowVideo(string placement)
         {
-            if (!Available)
-            {
-                _messageBus.Notify(new FailedVideo { placement = placement });
-                return;
-            }
-
             _messageBus.Notify(new OpenedVideo { placement = placement });
             _messageBus.Notify(new StartedVideo { placement = placement });
             _messageBus.Notify(new RewardedVideo { placement = placement });
