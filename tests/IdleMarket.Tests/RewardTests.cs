@@ -146,6 +146,7 @@ namespace IdleMarket.Tests
 
             Assert.InRange(Host.Model.money - money, pay, pay + Host.Model.TotalProductionPerSecond);
             Assert.False(van.IsWaiting);
+            Assert.Equal(1, Host.Market.GetStatistic("TRUCKS_COLLECTED"));
             Assert.True(Host.Container.Resolve<TutorialSystem>().IsCompleted(ETutorial.MoneyVans));
         }
 

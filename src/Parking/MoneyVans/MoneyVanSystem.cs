@@ -4,6 +4,7 @@ using Zaltanix.IdleMarket.Events;
 using Zaltanix.IdleMarket.Market;
 using Zaltanix.IdleMarket.Model;
 using Zaltanix.IdleMarket.PremiumResearch;
+using Zaltanix.IdleMarket.Quests;
 using Zaltanix.Messaging;
 
 namespace Zaltanix.IdleMarket.Parking.MoneyVans
@@ -11,7 +12,7 @@ namespace Zaltanix.IdleMarket.Parking.MoneyVans
     /// <summary>
     /// Sends money vans to the island's van places as the static data describes: the first after
     /// initialSpawnDelay, each next one after a delay drawn from its tier. A claimed van pays its
-    /// amount and leaves.
+    /// amount, counts as a collected truck and leaves.
     /// </summary>
     public class MoneyVanSystem
     {
@@ -76,6 +77,7 @@ namespace Zaltanix.IdleMarket.Parking.MoneyVans
         private void OnVanClaimed(MoneyVanView van)
         {
             _marketSystem.AddMoneyAmount(van.Money);
+            _marketSystem.AddToStatistic(QuestConstants.TRUCKS_COLLECTED, 1);
             van.Hide();
             _messageBus.Notify(new MoneyVanClaimedEvent(van));
         }
