@@ -1,5 +1,6 @@
 using System.Linq;
 using HutongGames.PlayMaker;
+using HutongGames.PlayMaker.Actions;
 using UnityEngine;
 using UnityEngine.UI;
 using Zaltanix.IdleMarket.Gacha;
@@ -105,19 +106,6 @@ namespace IdleMarket.Example
             fsm.AddTransition("SkipMoney", Fsm.FinishedEvent, "Wait");
             fsm.AddTransition("Wait", "Tap", "Next");
             fsm.AddTransition("Next", Fsm.FinishedEvent, "Check");
-        }
-
-        /// <summary>PlayMaker's standard "Int Add" action.</summary>
-        private class IntAdd : FsmStateAction
-        {
-            public FsmInt intVariable;
-            public FsmInt add;
-
-            public override void OnEnter()
-            {
-                intVariable.Value += add.Value;
-                Finish();
-            }
         }
     }
 }

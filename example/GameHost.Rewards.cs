@@ -1,11 +1,7 @@
-using System;
 using UnityEngine;
-using zaltanix.video;
-using zaltanix.video.events;
 using Zaltanix.IdleMarket.UI;
 using Zaltanix.IdleMarket.Utils.Animations.StateMachineBehaviours;
 using Zaltanix.IdleMarket.VIP;
-using Zaltanix.Messaging;
 
 namespace IdleMarket.Example
 {
@@ -15,8 +11,6 @@ namespace IdleMarket.Example
     /// </summary>
     public partial class GameHost
     {
-        private const string PowerUpPlacement = "POWERUP";
-
         partial void WireRewardButtons()
         {
             // The editor puts a FinishReporter on the helicopter's animator states.
@@ -24,32 +18,10 @@ namespace IdleMarket.Example
                 .stateBehaviours.Add(ScriptableObject.CreateInstance<FinishReporter>());
 
             PopupsSystem popups = Container.Resolve<UISystem>().Popups;
-            AddButton("video:powerup", WatchPowerUpVideo);
+            AddButton("video:powerup", Gameplay.WatchVideoForPowerUp);
             AddButton("booster:Bus", () => popups.ShowWatchVideoForBusBoosterPopup());
             AddButton("booster:Shops", () => popups.ShowWatchVideoForShopsBoosterPopup());
             AddButton("booster:Checkouts", () => popups.ShowWatchVideoForCheckoutsBoosterPopup());
-        }
-
-        /// <summary>Plays a video; its reward extends the power-up.</summary>
-        private void WatchPowerUpVideo()
-        {
-            var videos = Container.Resolve<VideoAdSystem>();
-            if (!videos.IsVideoAvailable())
-            {
-                return;
-            }
-            var bus = Container.Resolve<IMessageBus>();
-            Action<RewardedVideo> onRewarded = null;
-            onRewarded = video =>
-            {
-                if (video.placement == PowerUpPlacement)
-                {
-                    bus.UnSubscribe(onRewarded);
-                    Gameplay.AddVideoPowerUp();
-                }
-            };
-            bus.Subscribe(onRewarded);
-            videos.ShowVideo(PowerUpPlacement);
         }
     }
 }

@@ -85,6 +85,8 @@ namespace IdleMarket.Example
             {
                 Engine.Tick(FrameTime);
             }
+            // The first frame of play, where the start's tweens (the popups' background hiding) run.
+            Engine.Tick(FrameTime);
         }
 
         public void Advance(float seconds)
@@ -95,11 +97,11 @@ namespace IdleMarket.Example
             }
         }
 
-        /// <summary>Presses the active button with this name; false when there is none.</summary>
+        /// <summary>Presses the active button with this name; false when there is none or it is covered.</summary>
         public bool Press(string name)
         {
             Button button = UnityEngine.Object.FindObjectsOfType<Button>()
-                .FirstOrDefault(b => string.Equals(b.name, name, StringComparison.OrdinalIgnoreCase));
+                .FirstOrDefault(b => string.Equals(b.name, name, StringComparison.OrdinalIgnoreCase) && !IsCovered(b.gameObject));
             if (button == null)
             {
                 return false;
@@ -109,11 +111,11 @@ namespace IdleMarket.Example
             return true;
         }
 
-        /// <summary>Taps the active object with this name; false when there is none.</summary>
+        /// <summary>Taps the active object with this name; false when there is none or it is covered.</summary>
         public bool Tap(string name)
         {
             GameObject target = GameObject.Find(name);
-            if (target == null)
+            if (target == null || IsCovered(target))
             {
                 return false;
             }
@@ -141,8 +143,32 @@ namespace IdleMarket.Example
                 text.AppendLine("popup " + popup.GetType().Name);
             }
             text.Append("buttons: ").AppendLine(string.Join(", ", UnityEngine.Object.FindObjectsOfType<Button>()
-                .Where(b => b.interactable).Select(b => b.name).Distinct()));
+                .Where(b => b.interactable && !IsCovered(b.gameObject)).Select(b => b.name).Distinct()));
             return text.ToString();
+        }
+
+        /// <summary>
+        /// While the popups' background is shown, it blocks raycasts: on a device it takes any
+        /// touch that is not on the open popup, the only thing drawn above it.
+        /// </summary>
+        private bool IsCovered(GameObject target)
+        {
+            Transform background = Container.Resolve<UISystem>().Popups.transform.Find("background");
+            return background != null && background.gameObject.activeInHierarchy && background.GetComponent<CanvasGroup>().blocksRaycasts
+                && !UnityEngine.Object.FindObjectsOfType<Zaltanix.IdleMarket.UI.Popups.MarketPopup>()
+                    .Any(popup => popup.IsVisible && target.transform.IsChildOf(popup.transform));
+        }
+
+        /// <summary>
+        /// Sends the application's pause, lets this many seconds pass on the server's clock, then
+        /// sends its resume, as the player does on leaving the game and coming back.
+        /// </summary>
+        public void Background(double seconds)
+        {
+            Engine.SendApplicationPause(true);
+            zaltanix.coreserver.controllers.ServerTimeController.OffsetSeconds += seconds;
+            Engine.SendApplicationPause(false);
+            Engine.Tick(FrameTime);
         }
 
         /// <summary>Sends the application's pause and quit, as the player does on closing.</summary>

@@ -4,8 +4,8 @@ using System.Globalization;
 namespace IdleMarket.Example
 {
     /// <summary>
-    /// Starts the game and reads typed commands: advance SECONDS, press BUTTON, tap OBJECT,
-    /// screen, quit.
+    /// Starts the game and reads typed commands: advance SECONDS, background SECONDS, press BUTTON,
+    /// tap OBJECT, screen, quit.
     /// </summary>
     public static class Program
     {
@@ -26,6 +26,10 @@ namespace IdleMarket.Example
                         host.Advance(float.Parse(argument, CultureInfo.InvariantCulture));
                         Console.WriteLine($"advanced {argument} s");
                         break;
+                    case "background":
+                        host.Background(double.Parse(argument, CultureInfo.InvariantCulture));
+                        Console.WriteLine($"back after {argument} s away");
+                        break;
                     case "press":
                         Console.WriteLine(host.Press(argument) ? "pressed " + argument : "no button " + argument);
                         break;
@@ -42,7 +46,7 @@ namespace IdleMarket.Example
                     case "":
                         break;
                     default:
-                        Console.WriteLine("commands: advance SECONDS, press BUTTON, tap OBJECT, screen, quit");
+                        Console.WriteLine("commands: advance SECONDS, background SECONDS, press BUTTON, tap OBJECT, screen, quit");
                         break;
                 }
             }

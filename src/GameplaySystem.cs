@@ -85,6 +85,7 @@ namespace Zaltanix.IdleMarket
         [Inject] private QuestController _questController;
         [Inject] private UnitWalkSystem _unitWalkSystem;
         [Inject] private MarketAnalytics _marketAnalytics;
+        [Inject] private RewardedVideoPlayer _videoPlayer;
 
         private GameVideoEventsReceiver _videoEventController = new GameVideoEventsReceiver();
 
@@ -458,6 +459,17 @@ namespace Zaltanix.IdleMarket
         #endregion
 
         #region Video power up
+
+        /// <summary>
+        /// Plays a video ad, when one is available; its reward extends the power-up.
+        /// </summary>
+        public void WatchVideoForPowerUp()
+        {
+            if (_videoPlayer.IsVideoAvailable)
+            {
+                _videoPlayer.Play("POWERUP", AddVideoPowerUp);
+            }
+        }
 
         /// <summary>
         /// Extends the ad bonus by one duration from now, or from the current end if still active,

@@ -62,6 +62,7 @@ namespace Zaltanix.IdleMarket
             Container.Bind<CallFactory>().AsSingle();
             Container.Bind<AudioSystem>().AsSingle();
             Container.Bind<VideoAdSystem>().AsSingle();
+            Container.Bind<RewardedVideoPlayer>().AsTransient();
             Container.Bind<InAppSystem>().AsSingle();
             Container.Bind<NativeInAppSystem>().AsSingle();
             Container.Bind<GachaSpinSystem>().AsSingle();

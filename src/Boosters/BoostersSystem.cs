@@ -66,6 +66,11 @@ namespace Zaltanix.IdleMarket.Boosters
                 {
                     SetZonesBoosted(type, false);
                 }
+                else if (type != BoosterType.Bus)
+                {
+                    // A zone built while its booster runs is boosted too, until the booster ends.
+                    SetZonesBoosted(type, true);
+                }
             }
         }
 
@@ -105,7 +110,7 @@ namespace Zaltanix.IdleMarket.Boosters
             foreach (var zone in model.zones.Values)
             {
                 bool matches = type == BoosterType.Shops ? zone.isShop : zone.isCheckout;
-                if (!matches || !zone.IsBuilt || !model.generatorControllers.TryGetValue(zone.id, out var controller))
+                if (!matches || !zone.IsBuilt || zone.IsBoosted == boosted || !model.generatorControllers.TryGetValue(zone.id, out var controller))
                 {
                     continue;
                 }

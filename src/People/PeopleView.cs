@@ -30,6 +30,8 @@ namespace Zaltanix.IdleMarket.People
         private IAnalyticsProvider _analyticsProvider;
         [Inject]
         protected zaltanix.corebase.IGameStaticModel StaticModel { get; private set; }
+        [Inject]
+        private PremiumResearch.PremiumResearchRuntimeModel _premiumResearchRuntimeModel;
         public System.Action OnSitOnTable;
         public System.Action OnLeaveTable;
         protected PeopleModel _model;
@@ -57,9 +59,10 @@ namespace Zaltanix.IdleMarket.People
         [SerializeField] private float _maxClientSpawnTime = 0.1f;
 
         /// <summary>
-        /// Falls back to 2.5 units per second when no configuration is available.
+        /// Falls back to 2.5 units per second when no configuration is available. The clients'
+        /// speed research multiplies it.
         /// </summary>
-        public float MovementSpeed => _config == null ? 2.5f : _config.clientSpeed;
+        public float MovementSpeed => (_config == null ? 2.5f : _config.clientSpeed) * _premiumResearchRuntimeModel.peopleSpeedMultiplier;
         
         [Header("References")] 
         [SerializeField] protected Man _man;

@@ -459,6 +459,15 @@ namespace Zenject
             return this;
         }
 
+        /// <summary>
+        /// A new instance for each injection, as when no scope is given.
+        /// </summary>
+        public ConcreteIdBinderGeneric<TContract> AsTransient()
+        {
+            Binding.Single = false;
+            return this;
+        }
+
         public ConcreteIdBinderGeneric<TContract> FromInstance(TContract instance)
         {
             Binding.Source = BindSource.Instance;

@@ -57,8 +57,10 @@ namespace IdleMarket.Tests
         public void TaskLoadSaveTakesTheLocalThenTheServerSaveAndStartsOverOnUnreadableData()
         {
             Host.Start();
-            BuildAndGoToBackground();
+            Assert.True(Host.Press("build:CAROUSEL"));
             Host.Quit();
+            // The save sent on quitting reached the server before the program ended.
+            Assert.Equal(File.ReadAllText(LocalSave), (string)JObject.Parse(File.ReadAllText(ServerAccount))["saves"]["market"]);
 
             // No local save: the server's comes back and is kept locally.
             File.Delete(LocalSave);

@@ -1,8 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using zaltanix.video;
-using zaltanix.video.events;
-using Zaltanix.Messaging;
 using Zenject;
 
 namespace Zaltanix.IdleMarket.UI.Popups
@@ -16,10 +13,8 @@ namespace Zaltanix.IdleMarket.UI.Popups
     {
         [SerializeField] private Button _watchButton;
 
-        [Inject] private VideoAdSystem _videoAdSystem;
-        [Inject] private IMessageBus _messageBus;
+        [Inject] private RewardedVideoPlayer _videoPlayer;
 
-        private bool _isWaitingForVideo;
         private bool _isRewarded;
 
         /// <summary>
@@ -38,7 +33,7 @@ namespace Zaltanix.IdleMarket.UI.Popups
         public override void Dispose()
         {
             base.Dispose();
-            StopWaitingForVideo();
+            _videoPlayer.Stop();
             if (!_isRewarded)
             {
                 Decline();
@@ -53,30 +48,14 @@ namespace Zaltanix.IdleMarket.UI.Popups
 
         private void OnWatchButtonClicked()
         {
-            if (_isWaitingForVideo)
-            {
-                return;
-            }
-            _isWaitingForVideo = true;
-            _messageBus.Subscribe<RewardedVideo>(OnVideoRewarded);
-            _videoAdSystem.ShowVideo(Placement);
+            _videoPlayer.Play(Placement, OnVideoRewarded);
         }
 
-        private void OnVideoRewarded(IMessageBusEvent eventData)
+        private void OnVideoRewarded()
         {
-            StopWaitingForVideo();
             _isRewarded = true;
             Close();
             Reward();
-        }
-
-        private void StopWaitingForVideo()
-        {
-            if (_isWaitingForVideo)
-            {
-                _messageBus.UnSubscribe<RewardedVideo>(OnVideoRewarded);
-                _isWaitingForVideo = false;
-            }
         }
     }
 }

@@ -28,16 +28,18 @@ namespace zaltanix.coreserver.calls
         }
 
         /// <summary>
-        /// Sends the call; the reply is delivered on the next Engine tick, in sending order.
+        /// Sends the call: the server takes it at once, and its reply is delivered on the next
+        /// Engine tick, in sending order.
         /// </summary>
         public void Call(Action<CallBase> onSuccess, Action<CallBase> onError)
         {
-            ServerConnection.Send(this, onSuccess, onError);
+            var reply = GameServer.Default.Handle(command, _parameters, out int code);
+            ServerConnection.Send(() => Deliver(reply, code, onSuccess, onError));
         }
 
-        internal void Deliver(GameServer server, Action<CallBase> onSuccess, Action<CallBase> onError)
+        private void Deliver(string reply, int code, Action<CallBase> onSuccess, Action<CallBase> onError)
         {
-            var reply = server.Handle(command, _parameters, out errorCode);
+            errorCode = code;
             if (errorCode != 0)
             {
                 onError?.Invoke(this);
@@ -76,32 +78,30 @@ namespace zaltanix.coreserver.calls
     }
 
     /// <summary>
-    /// Queues sent calls and answers them from GameServer.Default when the engine ticks.
+    /// Queues the replies of sent calls and delivers them when the engine ticks.
     /// </summary>
     internal static class ServerConnection
     {
-        private static readonly Queue<(CallBase call, Action<CallBase> ok, Action<CallBase> fail)> _pending =
-            new Queue<(CallBase, Action<CallBase>, Action<CallBase>)>();
+        private static readonly Queue<Action> _pending = new Queue<Action>();
 
         static ServerConnection()
         {
             Engine.Ticked += Flush;
-            // Calls still waiting when the engine resets belong to the forgotten scene.
+            // Replies still waiting when the engine resets belong to the forgotten scene.
             Engine.Resetting += _pending.Clear;
         }
 
-        public static void Send(CallBase call, Action<CallBase> onSuccess, Action<CallBase> onError)
+        public static void Send(Action deliver)
         {
-            _pending.Enqueue((call, onSuccess, onError));
+            _pending.Enqueue(deliver);
         }
 
         private static void Flush(float deltaTime)
         {
-            // Calls sent from a callback wait for the next tick.
+            // Replies to calls sent from a callback wait for the next tick.
             for (var count = _pending.Count; count > 0; count--)
             {
-                var (call, ok, fail) = _pending.Dequeue();
-                call.Deliver(GameServer.Default, ok, fail);
+                _pending.Dequeue()();
             }
         }
     }
