@@ -46,6 +46,41 @@ namespace IdleMarket.Tests
         }
 
         [Fact]
+        public void ResearchChargesItsStaticPriceAndStopsAtItsMaxLevel()
+        {
+            Host.Start();
+            Assert.True(Host.Market.LevelUpGenerator("CAROUSEL"));
+            Host.Market.AddMoneyAmount(1e6 - Host.Model.money);
+            GeneratorModel carousel = Host.Model.zones["CAROUSEL"];
+
+            Assert.True(Host.Press("research:CAROUSEL"));
+            Assert.Equal((1e6 - 200, 1), (Host.Model.money, carousel.researchLevel));
+            for (int i = 0; i < carousel.MaxResearchLevel; i++)
+            {
+                Assert.True(Host.Press("research:CAROUSEL"));
+            }
+            Assert.Equal(5, carousel.researchLevel);
+            Assert.Equal(1e6 - 200 - 500 - 1250 - 3120 - 7810, Host.Model.money);
+        }
+
+        [Fact]
+        public void BuiltShootingGalleryShowsAChangingScore()
+        {
+            Host.Start();
+            Host.Market.AddMoneyAmount(1000);
+            Assert.True(Host.Press("build:SHOOTING_GALLERY"));
+            var scores = new System.Collections.Generic.HashSet<string>();
+            for (int i = 0; i < 10; i++)
+            {
+                scores.Add(UnityEngine.GameObject.Find("scoreLabel").GetComponent<UnityEngine.TextMesh>().text);
+                Host.Advance(3.5f);
+            }
+
+            Assert.True(scores.Count > 1);
+            Assert.All(scores, score => Assert.InRange(int.Parse(score), 10, 98));
+        }
+
+        [Fact]
         public void APurchaseWithoutTheMoneyChangesNothing()
         {
             Host.Start();

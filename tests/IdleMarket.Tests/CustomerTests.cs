@@ -1,3 +1,4 @@
+using System.Linq;
 using HutongGames.PlayMaker;
 using Xunit;
 using Zaltanix.IdleMarket.Cars;
@@ -40,6 +41,30 @@ namespace IdleMarket.Tests
             Assert.True(Host.Market.GetStatistic(QuestConstants.GetAttendedCustomerStatistic("CAROUSEL")) >= 1);
             Assert.True(Host.Model.customersServed >= 1);
             Assert.True(Host.Model.money > money);
+        }
+
+        [Fact]
+        public void BuiltToiletTakesRidersAndAddsItsProductionToTheirValue()
+        {
+            Host.Start();
+            Host.Market.AddMoneyAmount(1000);
+            Assert.True(Host.Press("build:CAROUSEL"));
+            Assert.True(Host.Press("build:TOILET"));
+            var toilet = Host.Model.zones["TOILET"];
+            PeopleController customer = null;
+            for (int i = 0; i < 600 && customer == null; i++)
+            {
+                Host.Advance(1f);
+                customer = toilet.peopleQueue.FirstOrDefault();
+            }
+
+            Assert.NotNull(customer);
+            double value = customer.GetValue();
+            for (int i = 0; i < 120 && customer.GetValue() == value; i++)
+            {
+                Host.Advance(0.5f);
+            }
+            Assert.Equal(value + toilet.GetCurrentProduction(), customer.GetValue());
         }
 
         [Fact]

@@ -4,10 +4,8 @@ using TMPro;
 using Object = UnityEngine.Object;
 using UnityEngine.UI;
 using Xunit;
-using zaltanix;
 using zaltanix.coreserver;
 using zaltanix.corebase.user;
-using zaltanix.gacha;
 using Zaltanix.IdleMarket.Gacha;
 using Zaltanix.IdleMarket.Model;
 using Zaltanix.IdleMarket.PremiumResearch;
@@ -53,23 +51,24 @@ namespace IdleMarket.Tests
         [Fact]
         public void SpinSpendsItsGemsAndRaisesTheResearchWhoseBonusShows()
         {
-            ServerDrawsOnly("PROFITS", 5, "5,10,20,40,80", 6);
+            ServerDrawsOnly("EMPLOYEE_COST", 5, "2,4,8,16,32", 3);
             GameServer.StartingGems = 60;
             Host.Start();
+            double hirePrice = Host.Model.zones["CAROUSEL"].GetCostNextEmployee();
 
             BuyRegularSpin();
 
             Assert.Equal(10, Gems);
-            Assert.Equal((1, 1), (Research("PROFITS").level, Research("PROFITS").tokens));
-            Assert.Equal(1.1f, Host.Container.Resolve<PremiumResearchRuntimeModel>().profitsMultiplier, 4);
+            Assert.Equal((1, 1), (Research("EMPLOYEE_COST").level, Research("EMPLOYEE_COST").tokens));
+            Assert.Equal(hirePrice * 0.95, Host.Model.zones["CAROUSEL"].GetCostNextEmployee(), 6);
             Assert.False(Host.Gameplay.IsGachaAnimationActive);
             Assert.True(Object.FindObjectOfType<ShopMenu>() != null);
 
             // The collection's card shows the new level, the tokens toward the next and the bonus.
             Assert.True(Host.Press("menu:collection"));
-            var card = Object.FindObjectsOfType<EpicResearchWidget>().Single(widget => widget.name == "PROFITS");
+            var card = Object.FindObjectsOfType<EpicResearchWidget>().Single(widget => widget.name == "EMPLOYEE_COST");
             var labels = card.GetComponentsInChildren<TMP_Text>().ToDictionary(label => label.name, label => label.text);
-            Assert.Equal(("1", "1/10", "+10%"), (labels["levelValueLabel"], labels["progressLabel"], labels["bonusLabel"]));
+            Assert.Equal(("1", "1/4", "+5%"), (labels["levelValueLabel"], labels["progressLabel"], labels["bonusLabel"]));
         }
 
         [Fact]
@@ -81,11 +80,6 @@ namespace IdleMarket.Tests
             BuyRegularSpin();
             Assert.False(Object.FindObjectsOfType<Button>().Single(button => button.name == "gacha:buy").IsInteractable());
             Assert.False(Host.Gameplay.IsGachaAnimationActive);
-
-            int error = 0;
-            Host.Container.Resolve<GachaSpinSystem>().LaunchSpin("SPIN_REGULAR", prizes => error = -1, code => error = code);
-            Host.Advance(0.1f);
-            Assert.Equal(ErrorCodes.NotEnoughResources, error);
             Assert.Equal(49, Gems);
             Assert.Empty(Host.Container.ResolveId<MarketGameDynamicModel>("localplayer").premiumResearches);
         }

@@ -111,6 +111,8 @@ namespace IdleMarket.Tests
                 BoostersSystem boosters = Host.Container.Resolve<BoostersSystem>();
 
                 Assert.True(Host.Press("booster:Checkouts"));
+                // The open popup's background covers the buttons behind it.
+                Assert.False(Host.Press("booster:Bus"));
                 Assert.True(Host.Press("watchButton"));
                 Assert.True(boosters.IsBoosted(BoosterType.Checkouts));
                 Assert.True(Host.Model.zones["SECURITY1"].IsBoosted);
@@ -118,12 +120,16 @@ namespace IdleMarket.Tests
                 Host.Advance(1f);
                 Assert.True(Host.Press("booster:Checkouts"));
                 Assert.True(Host.Press("watchButton"));
+                Host.Advance(0.5f);
+                // A checkout built while the booster runs is boosted too, until it ends.
+                Host.Market.AddMoneyAmount(1000);
+                Assert.True(Host.Press("build:SECURITY2"));
 
-                Host.Advance(4f);
-                Assert.True(Host.Model.zones["SECURITY1"].IsBoosted);
+                Host.Advance(3.5f);
+                Assert.True(Host.Model.zones["SECURITY1"].IsBoosted && Host.Model.zones["SECURITY2"].IsBoosted);
                 Host.Advance(1.5f);
                 Assert.False(boosters.IsBoosted(BoosterType.Checkouts));
-                Assert.False(Host.Model.zones["SECURITY1"].IsBoosted);
+                Assert.False(Host.Model.zones["SECURITY1"].IsBoosted || Host.Model.zones["SECURITY2"].IsBoosted);
             }
             finally
             {

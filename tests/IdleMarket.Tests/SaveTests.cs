@@ -111,10 +111,10 @@ namespace IdleMarket.Tests
 
             double PaidAfter(int seconds)
             {
+                double money = Host.Model.money;
                 Host.Quit();
                 ServerTimeController.OffsetSeconds += seconds;
                 Host.Start();
-                double money = Host.Model.money;
                 Host.Advance(2f);
                 return Host.Model.money - money;
             }

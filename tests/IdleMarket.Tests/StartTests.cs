@@ -2,6 +2,7 @@ using Game.Scripts.Events;
 using Xunit;
 using Zaltanix.Messaging;
 using zaltanix.coreserver.controllers;
+using zaltanix.video.events;
 using Zaltanix.IdleMarket.Model;
 
 namespace IdleMarket.Tests
@@ -16,9 +17,9 @@ namespace IdleMarket.Tests
             Assert.True(Host.Started);
             Assert.True(Host.Gameplay.IsRunning);
             Assert.Equal(1, Host.Model.zones["PARKING"].level);
-            float before = UnityEngine.Time.time;
+            double before = Host.Model.elapsedTime;
             Host.Advance(2f);
-            Assert.True(UnityEngine.Time.time >= before + 2f);
+            Assert.InRange(Host.Model.elapsedTime - before, 2d, 2.1d);
         }
 
         [Fact]
@@ -38,6 +39,13 @@ namespace IdleMarket.Tests
             UnityEngine.Engine.SendApplicationPause(true);
             UnityEngine.Engine.SendApplicationPause(false);
             Assert.Equal((1, 1), (background, foreground));
+
+            // A video stops the game while it plays, and its close resumes it.
+            bool runningDuringVideo = true;
+            bus.Subscribe<StartedVideo>(e => runningDuringVideo = Host.Gameplay.IsRunning);
+            Assert.True(Host.Press("video:powerup"));
+            Assert.False(runningDuringVideo);
+            Assert.True(Host.Gameplay.IsRunning);
         }
 
         [Fact]
