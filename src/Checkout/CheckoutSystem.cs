@@ -137,10 +137,9 @@ namespace Zaltanix.IdleMarket.Checkout
         {
             int maxCashiers = 0;
 
-            // The loop starts at 1 and stops below maxCashiers, stops at the first missing entry,
-            // and counts entries that need nothing or whose required generator has a level above
-            // zero.
-            for (int i = 1; i < MarketConfigurationStaticModel.maxCashiers; i++)
+            // The loop runs from 1 up to maxCashiers, stops at the first missing entry, and counts
+            // entries that need nothing or whose required generator has a level above zero.
+            for (int i = 1; i <= MarketConfigurationStaticModel.maxCashiers; i++)
             {
                 GeneratorStaticModel securityStaticModel = _gameStaticModel.GetGeneratorStaticModel("SECURITY" + i);
 
@@ -166,8 +165,7 @@ namespace Zaltanix.IdleMarket.Checkout
 
         public GeneratorStaticModel GetFirstRequerimentForNextCheckout()
         {
-            // Unlike the count above, gaps are skipped and the range includes maxCashiers; returns
-            // the first entry still locked, or null if none is.
+            // Unlike the count above, gaps are skipped; returns the first entry still locked, or null if none is.
             for (int i = 1; i <= MarketConfigurationStaticModel.maxCashiers; i++)
             {
                 GeneratorStaticModel securityStaticModel = _gameStaticModel.GetGeneratorStaticModel("SECURITY" + i);

@@ -407,7 +407,7 @@ namespace Zaltanix.IdleMarket.Generators
 
         private void RefreshManager()
         {
-            if(_model.isShop && _visualModel.manager != null)
+            if(_model.isShop && _visualModel != null && _visualModel.manager != null)
             {
                 // The manager is shown only while premium research changes the earnings of this
                 // shop, meaning a multiplier other than exactly 1.

@@ -541,6 +541,10 @@ namespace Zaltanix.IdleMarket.Market
                     SetStatistic(QuestConstants.GetBuildCabinStatistic(zone), totalPassengerCapacity);
                 }
             }
+            else
+            {
+                return;
+            }
 
             if (zone == "PARKING")
             {

@@ -51,9 +51,8 @@ namespace Zaltanix.IdleMarket.People
         public bool HasFinishedPath { get; private set; }
         public bool IsMoving
         {
-            // Reports true whenever any clip is assigned, so after the setter has run once this
-            // stays true even while idle.
-            get => _animation.clip;
+            // Reports true while the walk clip is the assigned one.
+            get => _animation.clip == _walkClip;
             set
             {
                 if (_animation != null)
@@ -74,7 +73,7 @@ namespace Zaltanix.IdleMarket.People
 
         /// <summary>
         /// Holds one callback at a time; MoveThrough overwrites it and OnPathCompleted clears it
-        /// after invoking.
+        /// before invoking.
         /// </summary>
         private Action<Man> OnPathFinished { get => _onPathFinished; set => _onPathFinished = value; }
         
@@ -128,10 +127,11 @@ namespace Zaltanix.IdleMarket.People
         {
             HasFinishedPath = true;
             IsMoving = false;
-            // The callback runs before it is cleared, so a callback that starts a new MoveThrough
-            // gets its own callback wiped by the next line.
-            OnPathFinished?.Invoke(this);
+            // The callback is cleared before it runs, so a callback that starts a new MoveThrough
+            // keeps the new walk's own callback.
+            Action<Man> onPathFinished = OnPathFinished;
             OnPathFinished = null;
+            onPathFinished?.Invoke(this);
         }
 
         public void OnSegmentCompleted(Vector3 newDirection)
@@ -140,7 +140,7 @@ namespace Zaltanix.IdleMarket.People
             {
                 // Flattening the direction keeps the turn about the vertical axis only.
                 newDirection.y = 0;
-                if (_lastTween != -1 && LeanTween.isTweening(_lastTween)) LeanTween.cancel(-_lastTween);
+                if (_lastTween != -1 && LeanTween.isTweening(_lastTween)) LeanTween.cancel(_lastTween);
 
                 Vector3 newPosition = transform.position + newDirection;
 

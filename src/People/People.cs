@@ -150,7 +150,7 @@ namespace Zaltanix.IdleMarket.People
             var pooleable = _pool.Provide<Zaltanix.IdleMarket.Utils.ParticlePooleable>(particleName);
             if (pooleable != null)
             {
-                _particlePositionsDictionary.TryGetValue(particleName, out position);
+                if (_particlePositionsDictionary.TryGetValue(particleName, out Vector3 localPosition)) position = localPosition;
                 pooleable.Play(_particleParent.transform, position);
             }
         }
@@ -874,6 +874,9 @@ namespace Zaltanix.IdleMarket.People
                 PeopleController peopleController = new PeopleController(_marketSystem, p, this.GenerateNewPeopleView(), this, VIPSystem);
                 peopleController.Initialize();
                 _activePeople.Add(p.id, peopleController);
+
+                // New ids start past the restored ones, so a new client never reuses a key.
+                if (p.id >= IdCounter) IdCounter = p.id + 1;
             }
         }
 

@@ -51,8 +51,6 @@ namespace Zaltanix.IdleMarket.People
                     case PeopleModel.eStatus.BUYING_TICKETS:
                     case PeopleModel.eStatus.WAITING_WC:
                         return true;
-                    // PARKING is listed here, but no state is registered for it in Initialize, so
-                    // EnterStatus(PARKING) fails on the dictionary lookup.
                     case PeopleModel.eStatus.PARKING:
                     case PeopleModel.eStatus.WAY_TO_PARKING:
                     case PeopleModel.eStatus.EXIT:
@@ -90,6 +88,7 @@ namespace Zaltanix.IdleMarket.People
             _states.Add(PeopleModel.eStatus.WAY_TO_WC, new PeopleStateWayToWc(_model, _view, _marketSystem));
             _states.Add(PeopleModel.eStatus.WAY_TO_CHECKOUT, new PeopleStateWayToCheckout(_model, _view, _marketSystem));
             _states.Add(PeopleModel.eStatus.CHECKOUT, new PeopleStateCheckout(_model, _view, _marketSystem));
+            _states.Add(PeopleModel.eStatus.PARKING, new PeopleStateParking(_model, _view, _marketSystem));
             _states.Add(PeopleModel.eStatus.WAY_TO_PARKING, new PeopleStateWayToParking(_model, _view, _marketSystem));
             _states.Add(PeopleModel.eStatus.EXIT, new PeopleStateExit(_model, _view, _marketSystem, _peopleSystem));
             _states.Add(PeopleModel.eStatus.EXIT_BRIDGE, new PeopleStateExitBridge(_model, _view, _marketSystem, _peopleSystem));
@@ -168,9 +167,8 @@ namespace Zaltanix.IdleMarket.People
 
         public void MarkHasVisited(int zoneId)
         {
-            // XOR toggles the bit, so marking the same zone twice clears it while the total still
-            // goes up by two. Zone IDs must be distinct bits.
-            this._model.visitedZonesORed = this._model.visitedZonesORed ^ zoneId;
+            // OR sets the bit, so a zone marked twice stays visited. Zone IDs must be distinct bits.
+            this._model.visitedZonesORed = this._model.visitedZonesORed | zoneId;
             this._model.totalVisitedZones++;
         }
 

@@ -283,7 +283,8 @@ namespace Zaltanix.IdleMarket.Quests
                     quest = CreateQuest(questId);
                 }
 
-                if (!quest.IsClaimed)
+                // A quest whose template is missing cannot be created and is skipped.
+                if (quest != null && !quest.IsClaimed)
                 {
                     if (IsActive(questId))
                     {
@@ -309,7 +310,8 @@ namespace Zaltanix.IdleMarket.Quests
 
         /// <summary>
         /// The quest is marked claimed and completed locally before the server answers, so the UI
-        /// does not offer the claim twice; failure does not reset these flags.
+        /// does not offer the claim twice; a failure clears the claim, so the quest keeps its slot
+        /// and can be claimed again.
         /// </summary>
         public void Claim(string questId, Action<CallQuestsClaim> onSuccess = null, Action<CallQuestsClaim> onError = null)
         {
@@ -337,6 +339,7 @@ namespace Zaltanix.IdleMarket.Quests
             }, rq =>
             {
                 Debug.LogError("#Quests# Quest " + questId + " failed to claim.");
+                quest.IsClaimed = false;
                 RefreshQuests();
                 onError?.Invoke((CallQuestsClaim)rq);
             });

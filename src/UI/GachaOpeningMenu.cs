@@ -108,8 +108,8 @@ namespace Zaltanix.IdleMarket.UI
             if (_researchTemplate == null)
             {
                 Debug.LogError("#Gacha# No research of type " + prize.json + " found.");
-                // Returning here leaves _researchTemplate null, which the animation and display
-                // methods then dereference.
+                // Returning here leaves _researchTemplate null, so the animated show displays no
+                // research data and fills no bar.
                 return;
             }
 
@@ -157,7 +157,7 @@ namespace Zaltanix.IdleMarket.UI
             {
                 sequence.AppendCallback(()=> DisplayMaxLevelData(initialState));
             }
-            else
+            else if (_researchTemplate != null)
             {
                 sequence.AppendCallback(()=> DisplayData(initialState));
             }
@@ -173,7 +173,7 @@ namespace Zaltanix.IdleMarket.UI
 
             // Each pass fills one level; the loop ends when the prize's fragments are spent or max
             // level is hit.
-            while (tokensAmount > 0 && !state.isAtMaxLevel)
+            while (_researchTemplate != null && tokensAmount > 0 && !state.isAtMaxLevel)
             {
                 // The max check is made at the top so a level reached by the previous pass shows
                 // the max display.
@@ -297,8 +297,7 @@ namespace Zaltanix.IdleMarket.UI
                 _levelLabel.text = string.Format(levelFormat, startLevel);
                 _nextLevelLabel.text = string.Format(levelFormat, targetLevel);
             });
-            // The ease argument is ignored here; the bar always tweens linearly.
-            sequence.Append(AnimateProgressBar(startTokens, finalTokens, requiredTokens, duration, Ease.Linear));
+            sequence.Append(AnimateProgressBar(startTokens, finalTokens, requiredTokens, duration, ease));
             
             if (finalTokens >= requiredTokens)
             {

@@ -22,14 +22,13 @@ namespace Zaltanix.IdleMarket.UI
 
 		public void SetPrice(double price)
 		{
-			// Convert.ToDecimal throws OverflowException for values beyond decimal range or NaN;
 			// "C" uses the current culture's currency format.
-			_textPrice.text = string.Format("{0:C}", Convert.ToDecimal(price));
+			_textPrice.text = string.Format("{0:C}", price);
 		}
 
 		public void SetProduction(double production)
 		{
-			_textProduction.text = string.Format("{0:C}", Convert.ToDecimal(production)) + "/s";
+			_textProduction.text = string.Format("{0:C}", production) + "/s";
 		}
 	}
 }

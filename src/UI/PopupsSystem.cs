@@ -105,8 +105,8 @@ namespace Zaltanix.IdleMarket.UI {
         public QuantitiesPopup ShowQuantitiesPopup () {
             ShowPopup(_quantitiesPopup, _defaultPopupInDuration);
 
-            // Set after the show call, so CanShowQuantitiesPopup is false from then on.
-            _quantitiesPopup.HasBeenShownBefore = true;
+            // Set only when the show call took, so CanShowQuantitiesPopup is false from then on.
+            if (CurrentPopup == _quantitiesPopup) _quantitiesPopup.HasBeenShownBefore = true;
             return _quantitiesPopup;
         }
 
@@ -224,7 +224,10 @@ namespace Zaltanix.IdleMarket.UI {
             s.AppendCallback(() => popup.OnCloseButtonClicked.RemoveListener(OnCurrentPopupCloseRequested));
             s.Append(popup.Hide(duration));
             s.AppendCallback(() => {
-                SelectSystem.Filter(SelectController.eType.NONE);
+                // A popup shown during the outro keeps its filter, and this popup, when shown
+                // again meanwhile, stays active.
+                if (CurrentPopup == null) SelectSystem.Filter(SelectController.eType.NONE);
+                if (CurrentPopup == popup) return;
                 popup.gameObject.SetActive(false);
                 // Dispose runs only after the hide animation and deactivation.
                 popup.Dispose();

@@ -97,9 +97,9 @@ namespace Zaltanix.IdleMarket.Utils
             // Clamped separately because the shadow arrays may be shorter than the container
             // array.
             var clampTier = Mathf.Clamp(tier,0,_shadowColorMaterials.Length-1);
-            // renderer.materials returns a copy of the array; edits take effect only when assigned
-            // back below.
-            var materials = renderer.materials;
+            // renderer.sharedMaterials returns a copy of the array without instancing its
+            // materials; edits take effect only when assigned back below.
+            var materials = renderer.sharedMaterials;
             if (isGreyscale)
             {
                 materials[0] = _toonMaterialGrey;
@@ -118,7 +118,7 @@ namespace Zaltanix.IdleMarket.Utils
                 }
             }
 
-            renderer.materials = materials;
+            renderer.sharedMaterials = materials;
             _tierContainersRenderers[tier].material = isGreyscale ? _toonMaterialGrey : _toonMaterialColor;
         }
 

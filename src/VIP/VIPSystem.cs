@@ -379,7 +379,8 @@ namespace Zaltanix.IdleMarket.VIP
         {
             CallVIPGemsClaim call = CallFactory.Create<CallVIPGemsClaim>();
 
-            // The gems effects and analytics happen only after the server confirms the claim.
+            // The gems effects and analytics happen only after the server confirms the claim; a
+            // failed claim pays the money reward instead.
             call.Call((reply) =>
                 {
                     int gemsReward = personController.GetModel().rewardVIPGems;
@@ -390,6 +391,7 @@ namespace Zaltanix.IdleMarket.VIP
                 },
                 (reply) =>
                 {
+                    ClaimMoneyReward(personController, worldOriginPoint);
                 });
         }
 
@@ -409,9 +411,9 @@ namespace Zaltanix.IdleMarket.VIP
         static PeopleModel.RewardType SelectRandomReward(Parking.MoneyVans.MoneyVanStaticModel vipTemplate)
         {
             float probabilityOfCash = vipTemplate.cashProbability;
-            // Range(0, 100) gives 0 to 99 and the test is <=, so cashProbability 30 picks money
-            // for 31 of the 100 values.
-            var reward = Random.Range(0, 100) <= probabilityOfCash ? PeopleModel.RewardType.Money : PeopleModel.RewardType.Gems;
+            // Range(0, 100) gives 0 to 99 and the test is <, so cashProbability 30 picks money
+            // for 30 of the 100 values.
+            var reward = Random.Range(0, 100) < probabilityOfCash ? PeopleModel.RewardType.Money : PeopleModel.RewardType.Gems;
 
             return reward;
         }

@@ -54,12 +54,12 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public Material[] materials { get; set; } = new Material[1];
+        public Material[] sharedMaterials { get; set; } = new Material[1];
 
         public Material material
         {
-            get => materials.FirstOrDefault();
-            set => materials = new[] { value }.Concat(materials.Skip(1)).ToArray();
+            get => sharedMaterials.FirstOrDefault();
+            set => sharedMaterials = new[] { value }.Concat(sharedMaterials.Skip(1)).ToArray();
         }
     }
 

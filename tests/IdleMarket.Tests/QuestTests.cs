@@ -55,12 +55,12 @@ namespace IdleMarket.Tests
         }
 
         [Fact]
-        public void AClaimTheServerRefusesDropsTheQuestWithoutPaying()
+        public void AClaimTheServerRefusesKeepsTheQuestUnpaidAndClaimable()
         {
             Host.Start();
             Host.Press("build:CAROUSEL");
             Host.Advance(0.1f);
-            // Claimed from another device first: the server no longer holds it.
+            // The server refuses a claim of a quest it no longer holds.
             var parameters = new Dictionary<string, string> { ["session"] = "local", ["quest_id"] = Quests.ActiveQuests[0].currentQuestId };
             Assert.NotNull(GameServer.Default.Handle("/Quests/Claim", parameters, out _));
 
@@ -68,8 +68,9 @@ namespace IdleMarket.Tests
             Assert.True(Host.Press("claimQuest1"));
             Host.Advance(0.1f);
             Assert.Equal(money, Host.Model.money);
-            Assert.Equal("Q_LEVEL_CAROUSEL_10", SlotTemplate(0));
-            Assert.Null(Quests.FindQuestData(parameters["quest_id"]));
+            Assert.Equal("Q_BUILD_CAROUSEL", SlotTemplate(0));
+            Assert.NotNull(Quests.FindQuestData(parameters["quest_id"]));
+            Assert.Contains("claimQuest1", Host.Screen());
         }
     }
 }

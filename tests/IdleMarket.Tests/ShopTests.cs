@@ -89,6 +89,13 @@ namespace IdleMarket.Tests
             Assert.False(background.gameObject.activeSelf);
             Popups.ShowFAQPopup();
             Assert.NotNull(Visible<FAQPopup>());
+
+            // Shown again while its close still plays, the popup stays up.
+            Host.Advance(0.5f);
+            Assert.True(Host.Press("closeButton"));
+            Popups.ShowFAQPopup();
+            Host.Advance(0.5f);
+            Assert.True(Visible<FAQPopup>().gameObject.activeSelf);
         }
 
         [Fact]

@@ -82,7 +82,7 @@ namespace Zaltanix.IdleMarket.UI.Widgets
             }
 
             var seq = DOTween.Sequence().SetId("Gameplay");
-            seq.Append(_sprite.DOFade(0, 0.2f));
+            seq.Append(_sprite.DOFade(0, duration));
             
             return seq;
         }
@@ -99,7 +99,7 @@ namespace Zaltanix.IdleMarket.UI.Widgets
         {
             SetPosition();
             var seq = DOTween.Sequence().SetId("Gameplay");
-            seq.Append(_sprite.DOFade(1, 0.2f));
+            seq.Append(_sprite.DOFade(1, duration));
             
             return seq;
         }

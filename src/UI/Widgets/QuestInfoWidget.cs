@@ -18,6 +18,7 @@ namespace Zaltanix.IdleMarket.UI.Widgets
         public RectTransform rectTransform;
 
         private Coroutine _waitAndHideCoroutine;
+        private Sequence _hideSequence;
 
         private const float ANIMATION_DURATION = 0.2f;
         private const float POSITION_Y = -220f;
@@ -57,6 +58,8 @@ namespace Zaltanix.IdleMarket.UI.Widgets
 
         private void Show()
         {
+            // A hide still playing would deactivate the new notice when it completes.
+            _hideSequence?.Kill();
             gameObject.SetActive(true);
             var sequence = DOTween.Sequence().SetId("UI");
             // Zero-duration steps snap the start state: 108 below the rest position (-328), fully
@@ -84,6 +87,7 @@ namespace Zaltanix.IdleMarket.UI.Widgets
             sequence.SetEase(Ease.OutBack);
             sequence.OnComplete(HideInmediatly);
             sequence.Play();
+            _hideSequence = sequence;
         }
 
         public void HideInmediatly()
