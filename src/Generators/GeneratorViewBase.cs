@@ -475,11 +475,11 @@ namespace Zaltanix.IdleMarket.Generators
 
         /// <summary>
         /// People parented inside the visual are moved back to their own parents first, so
-        /// destroying it does not take them with it.
+        /// destroying it does not take them with it; the visual may already be deactivated.
         /// </summary>
         private void DestroyVisual(GameObject visual)
         {
-            var men = visual.GetComponentsInChildren<Man>();
+            var men = visual.GetComponentsInChildren<Man>(true);
             if(men.Length > 0)
             {
                 foreach(var man in men)

@@ -115,7 +115,8 @@ namespace Zaltanix.IdleMarket.UI
         }
 
         /// <summary>
-        /// Does nothing when no menu is open. The menu is deactivated when its hide animation ends.
+        /// Does nothing when no menu is open. The menu is deactivated when its hide animation ends,
+        /// unless it was opened again meanwhile.
         /// </summary>
         public void HideCurrentMenu(float duration = 0.2f)
         {
@@ -127,7 +128,7 @@ namespace Zaltanix.IdleMarket.UI
             var menu = _currentMenu;
             _currentMenu = null;
             menu.UnSubscribeToEvents();
-            menu.HideAnimated(duration).OnComplete(() => menu.gameObject.SetActive(false));
+            menu.HideAnimated(duration).OnComplete(() => { if (_currentMenu != menu) menu.gameObject.SetActive(false); });
             _messageBus.Notify(new MenuClosedEvent(menu));
         }
 

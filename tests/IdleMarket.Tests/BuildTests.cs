@@ -32,17 +32,30 @@ namespace IdleMarket.Tests
         {
             Host.Start();
             GeneratorModel carousel = Host.Model.zones["CAROUSEL"];
-            carousel.level = 8;
-            Host.Market.AddMoneyAmount(1000);
+            Host.Market.AddMoneyAmount(2000);
             var changes = new System.Collections.Generic.List<int>();
             Host.Container.Resolve<IMessageBus>().Subscribe<ShopProductChangedEvent>(e => changes.Add(e.productIndex));
 
-            Assert.True(Host.Market.LevelUpGenerator("CAROUSEL"));
+            for (int i = 0; i < 9; i++)
+            {
+                Assert.True(Host.Press("build:CAROUSEL"));
+            }
             Assert.Equal(0, carousel.ProductIndex);
-            Assert.True(Host.Market.LevelUpGenerator("CAROUSEL"));
+            // The look changes while customers ride it; they still finish their ride.
+            GeneratorViewBase view = Host.Market.FindView("CAROUSEL");
+            for (int i = 0; i < 600 && view.VisualElement.GetComponentsInChildren<Zaltanix.IdleMarket.People.Man>().Length == 0; i++)
+            {
+                Host.Advance(0.5f);
+            }
+            Host.Advance(2f);
+            Assert.True(Host.Press("build:CAROUSEL"));
             Assert.Equal((10, 1, 1.25f), (carousel.level, carousel.ProductIndex, carousel.GetMultiplierForProduct(carousel.ProductIndex)));
             Assert.Equal(new[] { 1 }, changes);
-            Assert.Equal("carousel_2(Clone)", Host.Market.FindView("CAROUSEL").VisualElement.name);
+            Assert.Equal("carousel_2(Clone)", view.VisualElement.name);
+            double attended = Host.Market.GetStatistic("ATTENDEDCUSTOMERS_CAROUSEL");
+            Host.Advance(300f);
+            // Riders lost with the old look would hold the carousel, and its queue would stay full.
+            Assert.True(Host.Market.GetStatistic("ATTENDEDCUSTOMERS_CAROUSEL") > attended + 15);
         }
 
         [Fact]

@@ -23,6 +23,10 @@ namespace IdleMarket.Tests
             Host.Market.AddMoneyAmount(Host.Market.GetEvolutionCost(Host.Model.evolution + 1));
             Assert.True(Host.Press("menu:evolution"));
             Host.Advance(0.5f);
+            // Closed and opened again before its close ends, the menu stays up.
+            Assert.True(Host.Press("evolution:back"));
+            Assert.True(Host.Press("menu:evolution"));
+            Host.Advance(0.5f);
             Assert.True(Host.Press("evolution:buy"));
             Host.Advance(4f);
             var prestige = UnityEngine.Object.FindObjectOfType<PrestigeMenu>();
