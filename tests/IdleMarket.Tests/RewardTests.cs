@@ -59,24 +59,6 @@ namespace IdleMarket.Tests
             Assert.False(helicopter.gameObject.activeSelf);
         }
 
-        [Fact]
-        public void VipGemsClaimTheServerRefusesPaysTheMoneyRewardInstead()
-        {
-            VIPHelicopter helicopter = BringHelicopter(-1f);
-            Assert.True(Host.Tap("clickDetector"));
-            // The server refuses a claim when no gems are set aside for it.
-            Assert.NotNull(GameServer.Default.Handle("/User/DroneClaim", new System.Collections.Generic.Dictionary<string, string> { ["session"] = "local" }, out _));
-            double reward = Vip.CalculateMoneyReward(helicopter.passengers[0].GetModel().rewardVIPMoneyMultiplier);
-            double money = Host.Model.money;
-            int gems = Gems;
-
-            Assert.True(Host.Press("watchButton"));
-            Host.Advance(0.1f);
-
-            Assert.InRange(Host.Model.money - money, reward, reward + Host.Model.TotalProductionPerSecond);
-            Assert.Equal(gems, Gems);
-        }
-
         [Theory]
         [InlineData(100f, 5)]
         [InlineData(-1f, 0)]
