@@ -165,7 +165,8 @@ namespace Zaltanix.IdleMarket.Checkout
 
         public GeneratorStaticModel GetFirstRequerimentForNextCheckout()
         {
-            // Unlike the count above, gaps are skipped; returns the first entry still locked, or null if none is.
+            // Unlike the count above, gaps are skipped; returns the first entry still locked, or
+            // null if none is.
             for (int i = 1; i <= MarketConfigurationStaticModel.maxCashiers; i++)
             {
                 GeneratorStaticModel securityStaticModel = _gameStaticModel.GetGeneratorStaticModel("SECURITY" + i);
