@@ -51,7 +51,7 @@ namespace Zaltanix.IdleMarket.UI
 			// Assert is optional; without it a null element is shown unchecked.
 			if (Assert != null)
 			{
-				Assert.IsNotEqual(element, null, "Trying to show a null value in displayer " + base.name);
+				Assert.IsNotEqual(element, null, "Trying to show a null value in displayer " + name);
 			}
 			// model is set before ShowInternal and Refresh so both can read it.
 			model = element;

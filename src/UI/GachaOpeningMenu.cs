@@ -404,7 +404,7 @@ namespace Zaltanix.IdleMarket.UI
             /// <summary>
             /// Unguarded division; requiredTokens of 0 gives NaN or infinity.
             /// </summary>
-            public float progress => (float)currentTokens / (float)requiredTokens;
+            public float progress => (float)currentTokens / requiredTokens;
         }
     }
 }

@@ -69,7 +69,7 @@ namespace Zaltanix.IdleMarket.UI.Evolution
             // never zero.
             sequence.AppendCallback(() =>
             {
-                scrollRect.verticalNormalizedPosition = 1f - (float)currentEvolution / (float)maxToShow;
+                scrollRect.verticalNormalizedPosition = 1f - (float)currentEvolution / maxToShow;
             });
             return sequence;
         }

@@ -85,7 +85,7 @@ namespace Zaltanix.IdleMarket.UI.Evolution
                 // Converts the multiplier to a bonus, e.g. 2.5 gives +150% and 1 gives +0%.
                 double value = multiplier * 100 - 100;
 
-                earnsMultiplierLabel.text = "+" + Zaltanix.IdleMarket.Utils.DoubleExtensions.ToDotSeparated(value, "N0") + "%";
+                earnsMultiplierLabel.text = "+" + value.ToDotSeparated("N0") + "%";
                 buyPrice.text = ExtensionsUtil.ToShortUnitWithUnits(price);
 
                 this.onButtonClick = null;
@@ -106,7 +106,7 @@ namespace Zaltanix.IdleMarket.UI.Evolution
 
                 double value = multiplier * 100 - 100;
 
-                earnsMultiplierLabel.text = "+" + Zaltanix.IdleMarket.Utils.DoubleExtensions.ToDotSeparated(value, "N0") + "%";
+                earnsMultiplierLabel.text = "+" + value.ToDotSeparated("N0") + "%";
                 buyPrice.text = ExtensionsUtil.ToShortUnitWithUnits(price);
 
                 this.onButtonClick = onButtonClick;

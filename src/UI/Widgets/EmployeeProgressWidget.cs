@@ -44,7 +44,7 @@ namespace Zaltanix.IdleMarket.UI.Widgets {
 			_canvasRect = canvas.GetComponent<RectTransform>();
 			// Half the canvas size moves the origin from the bottom-left corner to the centre,
 			// e.g. a 1080x1920 canvas gives (540, 960).
-			_uiOffset = new Vector2((float)_canvasRect.sizeDelta.x * 0.5f, (float)_canvasRect.sizeDelta.y * 0.5f);
+			_uiOffset = new Vector2(_canvasRect.sizeDelta.x * 0.5f, _canvasRect.sizeDelta.y * 0.5f);
 		}
 
 		public void Clean() {
