@@ -62,14 +62,14 @@ namespace Zaltanix.IdleMarket.UI.SellingPoint
         {
             // Compares this node's index with the model's index. With 2, products 0 to 2 show
             // unlocked and 3 onward show locked.
-            int levelNow = Model.ProductIndex;
-            if (ProductIndex < levelNow)
+            int currentProductIndex = Model.ProductIndex;
+            if (ProductIndex < currentProductIndex)
             {
                 _icon.material = _unlockedMaterial;
                 _lockedBackground.gameObject.SetActive(false);
                 _unlockedBackground.gameObject.SetActive(true);
             }
-            else if (ProductIndex > levelNow)
+            else if (ProductIndex > currentProductIndex)
             {
                 _icon.material = _lockedMaterial;
                 _lockedBackground.gameObject.SetActive(true);

@@ -18,11 +18,11 @@ namespace Zaltanix.IdleMarket.UI.Widgets
         [SerializeField] private Material _uiMaterial;
         [SerializeField] private Button _openButton;
 
-        private Action<string> _onPurchaseCompleted;
+        private Action<string> _onClick;
 
         public void SetClickCallback(Action<string> callback)
         {
-            _onPurchaseCompleted = callback;
+            _onClick = callback;
             SubscribeEvents();
         }
 
@@ -36,8 +36,8 @@ namespace Zaltanix.IdleMarket.UI.Widgets
 
         private void OnWidgetButtonClicked()
         {
-            if (_onPurchaseCompleted != null)
-                _onPurchaseCompleted(_staticModel.id);
+            if (_onClick != null)
+                _onClick(_staticModel.id);
         }
 
         public override void RefreshVisuals()

@@ -12,8 +12,8 @@ namespace Zaltanix.IdleMarket.UI.Widgets
         public override Sequence Expand(float size, float duration = 0.2f)
         {
             var sequence = DOTween.Sequence();
-            Vector2 pos = new Vector2(size , _originalHeight);
-            sequence.Append(_bodyRect.DOSizeDelta(pos, duration).SetEase(Ease.OutBack));
+            Vector2 newSize = new Vector2(size , _originalHeight);
+            sequence.Append(_bodyRect.DOSizeDelta(newSize, duration).SetEase(Ease.OutBack));
             if (HasEnd)
             {
                 sequence.Join(_endRect.DOAnchorPos(new Vector2(0, -_endHeight), duration));
@@ -28,8 +28,8 @@ namespace Zaltanix.IdleMarket.UI.Widgets
         public override Sequence Shrink(float size, float duration = 0.2f)
         {
             var sequence = DOTween.Sequence();
-            Vector2 pos = new Vector2(size , _originalHeight);
-            sequence.Append(_bodyRect.DOSizeDelta(pos, duration));
+            Vector2 newSize = new Vector2(size , _originalHeight);
+            sequence.Append(_bodyRect.DOSizeDelta(newSize, duration));
             if (HasEnd)
             {
                 sequence.Join(_endRect.DOAnchorPos(new Vector2(0, 0), duration));

@@ -98,28 +98,28 @@ namespace Zaltanix.IdleMarket.UI.Widgets
 
 		private void SetPrice()
 		{
-			string currency;
+			string priceText;
 			NativeInApp prod;
             // The store's localized price is preferred; a zero price value from the store falls
             // back to pseudoprice with "$".
             if(_nativeInAppSystem.nativeInApps.TryGetValue(_inAppStaticModel.sku, out prod))
 			{
                 if(prod.priceValue == 0)
-                    currency = _inAppStaticModel.pseudoprice + "$";
+                    priceText = _inAppStaticModel.pseudoprice + "$";
                 else
-                    currency = prod.price;
+                    priceText = prod.price;
             }
 			else if (_inAppStaticModel.pseudoprice == 0)
 			{
                 // With no store product and a zero pseudoprice, "-" is shown instead of "0$".
-                currency = "-";
+                priceText = "-";
             }
             else
             {
-                currency = _inAppStaticModel.pseudoprice + "$";
+                priceText = _inAppStaticModel.pseudoprice + "$";
             }
 
-            _priceLabel.text = currency;
+            _priceLabel.text = priceText;
         }
 
 		private void OnInAppPurchaseFinished(zaltanix.coreserver.calls.inapp.CallInApp call)
