@@ -24,7 +24,7 @@ namespace Zaltanix.IdleMarket.People
         VIPSystem _vipSystem;
 
         Dictionary<PeopleModel.eStatus, PeopleStateBase> _states;
-        PeopleStateBase _lastStatus;
+        PeopleStateBase _currentState;
 
         public Vector3 leaveCabinPosition;
         public bool selectedToEnterCabin;
@@ -182,9 +182,9 @@ namespace Zaltanix.IdleMarket.People
         public void Tick(float deltaTime)
         {
             // Null until the first EnterStatus, so early ticks only reach the view.
-            if (_lastStatus != null)
+            if (_currentState != null)
             {
-                _lastStatus.Tick( deltaTime );
+                _currentState.Tick( deltaTime );
             }
 
             if (_view != null) _view.Tick(deltaTime);
@@ -282,16 +282,16 @@ namespace Zaltanix.IdleMarket.People
             EnterStatus(PeopleModel.eStatus.WAY_TO_EMPLOYEE);
         }
 
-        public void ComeToWC(WCController WCController, Vector3 generatorPosition)
+        public void ComeToWC(WCController wcController, Vector3 generatorPosition)
         {
-            _model.targetWc = WCController;
+            _model.targetWc = wcController;
             _model.targetPosition = generatorPosition;
             EnterStatus(PeopleModel.eStatus.WAY_TO_WC);
         }
 
-        public void SetOnWC(WCController WCController, Vector3 generatorPosition)
+        public void SetOnWC(WCController wcController, Vector3 generatorPosition)
         {
-            _model.targetWc = WCController;
+            _model.targetWc = wcController;
             _model.targetPosition = generatorPosition;
 
             Vector3 lookDirection = generatorPosition - _view.transform.position;
@@ -451,11 +451,11 @@ namespace Zaltanix.IdleMarket.People
             if (this.leavingCabin) return;
             // The old state exits before the status is written, so its Exit still sees the
             // previous status.
-            if (_lastStatus != null ) _lastStatus.Exit();
+            if (_currentState != null ) _currentState.Exit();
 
             _model.status = newStatus;
-            _lastStatus = _states[_model.status];
-            _lastStatus.Enter();
+            _currentState = _states[_model.status];
+            _currentState.Enter();
         }
 
         public void PayInCheckout(double money)
