@@ -68,8 +68,8 @@ namespace Zaltanix.IdleMarket.People
             {
                 if(car == null)
                 {
-                    // -2 is returned when there is no car, since there is no slot to read.
-                    return -2;
+                    // There is no slot to read without a car.
+                    return CarModel.NO_PARKING_SLOT_INDEX;
                 }
 
                 return car.Model.parkingSlotIndex;
