@@ -184,12 +184,12 @@ namespace Zaltanix.IdleMarket.People
         
         public void Angry()
         {
-            _peopleParticleController.PlayParticle("FX_Warning1");
+            _peopleParticleController.PlayParticle(PeopleParticleController.ANGRY_FX);
         }
 
         public void Sick()
         {
-            _peopleParticleController.PlayParticle("FX_Warning3");
+            _peopleParticleController.PlayParticle(PeopleParticleController.SICK_FX);
         }
 
         private void OnGoToQueueSlotFinished()
@@ -347,7 +347,7 @@ namespace Zaltanix.IdleMarket.People
         {
             // Throws if _paySounds is empty, because Range(0, 0) returns 0 and indexing it fails.
             _audio.PlayOneShot(_paySounds[UnityEngine.Random.Range(0, _paySounds.Length)]);
-            _peopleParticleController.PlayParticle("FX_Cash");
+            _peopleParticleController.PlayParticle(PeopleParticleController.PAY_FX);
         }
         public void PlayPaySound()
         {
@@ -359,11 +359,11 @@ namespace Zaltanix.IdleMarket.People
             string finalName = name+randomNum;
             AudioClip clip = _audioSystem.FindClip(finalName,AudioSystem.ECategory.UI);
             _audio.PlayOneShot(clip);
-            _peopleParticleController.PlayParticle("FX_Cash");
+            _peopleParticleController.PlayParticle(PeopleParticleController.PAY_FX);
         }
         public void ShowGoToCheckoutAngry()
         {
-            _peopleParticleController.PlayParticle("FX_Warning2");
+            _peopleParticleController.PlayParticle(PeopleParticleController.ANGRY_OF_WAITING_FX);
         }
 
         /// <summary>
@@ -418,7 +418,7 @@ namespace Zaltanix.IdleMarket.People
             // The particle plays 0.1 seconds before seating; a waitTime below 0.1 gives a zero or
             // negative first wait.
             yield return new WaitForSeconds(waitTime - 0.1f);
-            _peopleParticleController.PlayParticle("FX_respawnFromCabin");
+            _peopleParticleController.PlayParticle(PeopleParticleController.RESPAWN_FROM_CABIN_FX);
             yield return new WaitForSeconds(0.1f);
 
             if (seat != null) {
@@ -490,7 +490,7 @@ namespace Zaltanix.IdleMarket.People
                 // parent chain.
                 _man.transform.parent = transform;
                 _man.transform.position = leaveCabinPosition;
-                _peopleParticleController.PlayParticle("FX_respawnFromCabin");
+                _peopleParticleController.PlayParticle(PeopleParticleController.RESPAWN_FROM_CABIN_FX);
                 // Rotation is reset after the callback, so the callback still sees the seated
                 // orientation.
                 callback.Invoke(goToWc);
