@@ -161,8 +161,8 @@ namespace Zaltanix.IdleMarket.People
             // alone.
             foreach (Transform fxObj in _particleParent)
             {
-                var comp = fxObj.GetComponent<Zaltanix.IdleMarket.Utils.ParticlePooleable>();
-                if (comp != null) comp.Dispose();
+                var pooleable = fxObj.GetComponent<Zaltanix.IdleMarket.Utils.ParticlePooleable>();
+                if (pooleable != null) pooleable.Dispose();
             }
         }
 
@@ -847,13 +847,13 @@ namespace Zaltanix.IdleMarket.People
         /// </summary>
         public int PeoplePurchasingCount {
             get {
-                var l = 0;
+                var count = 0;
                 foreach(KeyValuePair<int, PeopleController> kvp in _activePeople) {
                     if(kvp.Value.IsPurchasingInMarket) {
-                        l += 1;
+                        count += 1;
                     }
                 }
-                return l;
+                return count;
             }
         }
 
@@ -880,11 +880,11 @@ namespace Zaltanix.IdleMarket.People
             }
         }
 
-        public PeopleController GetControllerFor(int v)
+        public PeopleController GetControllerFor(int peopleId)
         {
-            if (_activePeople.ContainsKey(v))
+            if (_activePeople.ContainsKey(peopleId))
             {
-                return _activePeople[v];
+                return _activePeople[peopleId];
             }
             else
             {

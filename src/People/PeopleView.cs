@@ -354,9 +354,9 @@ namespace Zaltanix.IdleMarket.People
 
             // Integer Range excludes the maximum: 0..99, so values 0..5 give about a 6% chance of
             // the happy clip, and the suffix is 1..4.
-            string name = UnityEngine.Random.Range(0, 100) <= 5 ? "happy_client_": "cash_register_";
+            string clipPrefix = UnityEngine.Random.Range(0, 100) <= 5 ? "happy_client_": "cash_register_";
             int randomNum = UnityEngine.Random.Range(1,5);
-            string finalName = name+randomNum;
+            string finalName = clipPrefix+randomNum;
             AudioClip clip = _audioSystem.FindClip(finalName,AudioSystem.ECategory.UI);
             _audio.PlayOneShot(clip);
             _peopleParticleController.PlayParticle(PeopleParticleController.PAY_FX);
