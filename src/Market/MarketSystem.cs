@@ -487,17 +487,16 @@ namespace Zaltanix.IdleMarket.Market
                 }
 
                 var newLevel = oldLevel + 1;
-                var previousLevel = oldLevel;
                 
                 // The product-changed event only fires when the new level maps to a different
                 // product index than the old one.
-                if (previousLevel >= 0)
+                if (oldLevel >= 0)
                 {
-                    var prevProductId = model.FindIndexForLevel(newLevel);
-                    var currProductId = model.FindIndexForLevel(previousLevel);
-                    if (prevProductId != currProductId)
+                    var newProductIndex = model.FindIndexForLevel(newLevel);
+                    var oldProductIndex = model.FindIndexForLevel(oldLevel);
+                    if (newProductIndex != oldProductIndex)
                     {
-                        MessageBus.Notify(new ShopProductChangedEvent(model, prevProductId));
+                        MessageBus.Notify(new ShopProductChangedEvent(model, newProductIndex));
                     }
                 }
 
