@@ -629,11 +629,11 @@ namespace Zaltanix.IdleMarket.Market
 
                 if (!_model.generatorControllers.ContainsKey(kp.Key))
                 {
-                    string generatorController = kp.Value.controller;
+                    string controllerPrefabName = kp.Value.controller;
                     // Controllers are taken from the gameplay pool by the prefab name in the
                     // model; existing ones are only re-initialised. Checkouts are also registered
                     // with the checkout system once, on creation.
-                    var controllerObject = _gameplayPool.getObject(generatorController);
+                    var controllerObject = _gameplayPool.getObject(controllerPrefabName);
                     var controller = controllerObject.GetComponent<GeneratorControllerBase>();
                     controller.Init(kp.Value);
                     _model.generatorControllers.Add(kp.Key, controller);
@@ -1055,17 +1055,17 @@ namespace Zaltanix.IdleMarket.Market
                     int effectiveClients = Math.Min(clientsInShop, effectiveClientLeft[kp.Key]);
                     effectiveClientLeft[kp.Key] -= effectiveClients;
 
-                    double currentProductionWithVideo = 0;
+                    double currentProduction = 0;
                     if (videoActive)
                     {
-                        currentProductionWithVideo = generatorModel.GetCurrentProductionWithVideo();
+                        currentProduction = generatorModel.GetCurrentProductionWithVideo();
                     }
                     else
                     {
-                        currentProductionWithVideo = generatorModel.GetCurrentProductionWithNoVideo();
+                        currentProduction = generatorModel.GetCurrentProductionWithNoVideo();
                     }
 
-                    double moneyProducedForShop = effectiveClients * currentProductionWithVideo;
+                    double moneyProducedForShop = effectiveClients * currentProduction;
                     moneyProduced += moneyProducedForShop;
                 }
             }
@@ -1263,9 +1263,9 @@ namespace Zaltanix.IdleMarket.Market
             return carController.Model.peopleInside;
         }
 
-        public void PeopleDispatched(int id, double v, bool goToWaitingZone = true)
+        public void PeopleDispatched(int id, double value, bool goToWaitingZone = true)
         {
-            PeopleSystem.AddValueTo(id, v);
+            PeopleSystem.AddValueTo(id, value);
 
             if (goToWaitingZone)
             {
@@ -1310,10 +1310,10 @@ namespace Zaltanix.IdleMarket.Market
         {
             // Controllers are reset before going back to the pool, and the map is replaced so no
             // pooled object stays referenced.
-            foreach (var kp in _model.generatorControllers.Values)
+            foreach (var controller in _model.generatorControllers.Values)
             {
-                kp.Reset();
-                _gameplayPool.unloadObject(kp.gameObject);
+                controller.Reset();
+                _gameplayPool.unloadObject(controller.gameObject);
             }
 
             _model.generatorControllers = new Dictionary<string, GeneratorControllerBase>();
@@ -1411,7 +1411,7 @@ namespace Zaltanix.IdleMarket.Market
             string zoneID = "SECURITY";
             int currentSecurityPolesLevel = 0;
             int maxSecurityPolesEmployment = 0;
-            int securityPolesEmployedList = 0;
+            int securityPolesEmployed = 0;
             int maxSecurityPolesAmount = _model.MaxCashiers;
             // A SECURITY1 zone must exist; its points for max rating are used for all poles.
             GeneratorModel generator = GetGeneratorModel($"{zoneID}{1}");
@@ -1444,17 +1444,17 @@ namespace Zaltanix.IdleMarket.Market
                     maxSecurityPolesEmployment += generator.MaxLevel;
                     if (generator.IsBuilt)
                     {
-                        securityPolesEmployedList++;
+                        securityPolesEmployed++;
                         currentSecurityPolesLevel += generator.level;
                     }
                 }
                 
             }
 
-            var totalFullyOccupitedPositions = securityPolesEmployedList - 1;
+            var totalFullyOccupitedPositions = securityPolesEmployed - 1;
             var maxFullyOccupitedPositions = maxSecurityPolesAmount - 1;
             
-            parkingRating += ShopRatingSystem.CalculateRating(currentSecurityPolesLevel, securityPolesEmployedList, totalFullyOccupitedPositions, maxSecurityPolesEmployment, maxSecurityPolesAmount, maxFullyOccupitedPositions, pointsForMaxRating);
+            parkingRating += ShopRatingSystem.CalculateRating(currentSecurityPolesLevel, securityPolesEmployed, totalFullyOccupitedPositions, maxSecurityPolesEmployment, maxSecurityPolesAmount, maxFullyOccupitedPositions, pointsForMaxRating);
             totalRate += 1;
 
             return parkingRating / totalRate;
