@@ -891,8 +891,8 @@ namespace Zaltanix.IdleMarket.Market
                 Math.Max(0, _model.finishVideoPowerUpTimestamp - startTimestamp);
 
             bool useVideoMultiplier = realDuration > defaultPowerUpDuration;
-            int videoActiveDuration = Math.Min((int) realDuration, defaultPowerUpDuration);
-            int videoInactiveDuration = (int)realDuration - videoActiveDuration;
+            int videoActiveDuration = Math.Min(realDuration, defaultPowerUpDuration);
+            int videoInactiveDuration = realDuration - videoActiveDuration;
 
             int videoTotalOn = 0;
             int videoTotalOff = 0;
@@ -940,7 +940,7 @@ namespace Zaltanix.IdleMarket.Market
             //Video Out effect
             if (videoEnabledTime >= realDuration)
             {
-                videoTotalOff = (int)realDuration - videoTotalOn;
+                videoTotalOff = realDuration - videoTotalOn;
                 videoInactiveDuration = 0;
             }
             else if (videoEnabledTime > defaultPowerUpDuration)
