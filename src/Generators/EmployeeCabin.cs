@@ -53,16 +53,16 @@ namespace Zaltanix.IdleMarket.Generators
 		{
 			if (activeObjects != null)
 			{
-				for (int peopleDrag = 0; peopleDrag < activeObjects.Length; ++peopleDrag)
+				for (int i = 0; i < activeObjects.Length; ++i)
 				{
-					activeObjects[peopleDrag].gameObject.SetActive(false);
+					activeObjects[i].gameObject.SetActive(false);
 				}
 			}
 			if (unactiveObjects != null)
 			{
-				for (int peopleDrag = 0; peopleDrag < unactiveObjects.Length; ++peopleDrag)
+				for (int i = 0; i < unactiveObjects.Length; ++i)
 				{
-					unactiveObjects[peopleDrag].gameObject.SetActive(true);
+					unactiveObjects[i].gameObject.SetActive(true);
 				}
 			}
 		}
