@@ -72,11 +72,11 @@ namespace Zaltanix.IdleMarket.Checkout
         /// Each shopper's spot is the first customer position plus one displacementQueue step per
         /// place ahead of them; an id not in the queue gets Vector3.zero.
         /// </summary>
-        public Vector3 GetPositionInQueue(int man)
+        public Vector3 GetPositionInQueue(int peopleId)
         {
             for (int i = 0; i < _model.queueCheckout.Count; i++)
             {
-                if (_model.queueCheckout[i].GetId() == man)
+                if (_model.queueCheckout[i].GetId() == peopleId)
                 {
                     // Example: third in line (i = 2) stands at the first position plus twice
                     // displacementQueue.
