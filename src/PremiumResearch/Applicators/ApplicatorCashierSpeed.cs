@@ -7,7 +7,7 @@ namespace Zaltanix.IdleMarket.PremiumResearch.Applicators
 		public override void Apply(PremiumResearchDynamicModel dynamicModel, PremiumResearchStaticModel staticModel)
 		{
 			// Adds per level: level 3 at 0.1 per level gives 1.3.
-			base._model.cashierSpeedMutliplier = 1f + (float)dynamicModel.level * staticModel.bonus_per_level;
+			_model.cashierSpeedMutliplier = 1f + dynamicModel.level * staticModel.bonus_per_level;
 		}
 	}
 }

@@ -7,7 +7,7 @@ namespace Zaltanix.IdleMarket.PremiumResearch.Applicators
 		public override void Apply(PremiumResearchDynamicModel dynamicModel, PremiumResearchStaticModel staticModel)
 		{
 			// Level 0 keeps the default of 1; each level adds bonus_per_level.
-			base._model.peopleSpeedMultiplier = 1f + (float)dynamicModel.level * staticModel.bonus_per_level;
+			_model.peopleSpeedMultiplier = 1f + dynamicModel.level * staticModel.bonus_per_level;
 		}
 	}
 }

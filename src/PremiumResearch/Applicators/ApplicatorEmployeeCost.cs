@@ -7,7 +7,7 @@ namespace Zaltanix.IdleMarket.PremiumResearch.Applicators
 		public override void Apply(PremiumResearchDynamicModel dynamicModel, PremiumResearchStaticModel staticModel)
 		{
 			// Subtracts per level: level 10 at 0.05 per level gives 0.5.
-			base._model.employeeCostMultiplier = 1f - (float)dynamicModel.level * staticModel.bonus_per_level;
+			_model.employeeCostMultiplier = 1f - dynamicModel.level * staticModel.bonus_per_level;
 		}
 	}
 }

@@ -5,7 +5,7 @@ namespace Zaltanix.IdleMarket.PremiumResearch.Applicators
 		public override void Apply(PremiumResearchDynamicModel dynamicModel, PremiumResearchStaticModel staticModel)
 		{
 			// Adds per level: level 4 at 0.25 per level gives 2.
-			base._model.evolutionMultiplier = 1f + (float)dynamicModel.level * staticModel.bonus_per_level;
+			_model.evolutionMultiplier = 1f + dynamicModel.level * staticModel.bonus_per_level;
 		}
 	}
 }

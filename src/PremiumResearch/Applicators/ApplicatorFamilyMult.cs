@@ -5,7 +5,7 @@ namespace Zaltanix.IdleMarket.PremiumResearch.Applicators
 		public override void Apply(PremiumResearchDynamicModel dynamicModel, PremiumResearchStaticModel staticModel)
 		{
 			// A probability starting at 0, not 1: level 2 at 0.15 gives 0.3.
-			base._model.probailityTwoPeopleInside = staticModel.bonus_per_level * (float)dynamicModel.level;
+			_model.probailityTwoPeopleInside = staticModel.bonus_per_level * dynamicModel.level;
 		}
 	}
 }

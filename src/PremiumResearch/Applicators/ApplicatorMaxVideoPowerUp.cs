@@ -7,7 +7,7 @@ namespace Zaltanix.IdleMarket.PremiumResearch.Applicators
 		public override void Apply(PremiumResearchDynamicModel dynamicModel, PremiumResearchStaticModel staticModel)
 		{
 			// Floored to a whole count: level 3 at 0.5 gives 1.5, stored as 1.
-			base._model.maxVideoPowerUp = Mathf.FloorToInt((float)dynamicModel.level * staticModel.bonus_per_level);
+			_model.maxVideoPowerUp = Mathf.FloorToInt(dynamicModel.level * staticModel.bonus_per_level);
 		}
 	}
 }

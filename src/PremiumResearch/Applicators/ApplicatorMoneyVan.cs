@@ -7,7 +7,7 @@ namespace Zaltanix.IdleMarket.PremiumResearch.Applicators
 		public override void Apply(PremiumResearchDynamicModel dynamicModel, PremiumResearchStaticModel staticModel)
 		{
 			// Adds per level: level 2 at 0.5 per level gives 2.
-			base._model.moneyVanMultiplier = 1f + (float)dynamicModel.level * staticModel.bonus_per_level;
+			_model.moneyVanMultiplier = 1f + dynamicModel.level * staticModel.bonus_per_level;
 		}
 	}
 }

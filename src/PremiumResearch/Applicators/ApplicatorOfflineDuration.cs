@@ -7,7 +7,7 @@ namespace Zaltanix.IdleMarket.PremiumResearch.Applicators
 		public override void Apply(PremiumResearchDynamicModel dynamicModel, PremiumResearchStaticModel staticModel)
 		{
 			// Adds per level: level 1 at 0.5 per level gives 1.5.
-			base._model.offlineMultiplier = 1f + (float)dynamicModel.level * staticModel.bonus_per_level;
+			_model.offlineMultiplier = 1f + dynamicModel.level * staticModel.bonus_per_level;
 		}
 	}
 }

@@ -5,7 +5,7 @@ namespace Zaltanix.IdleMarket.PremiumResearch.Applicators
 		public override void Apply(PremiumResearchDynamicModel dynamicModel, PremiumResearchStaticModel staticModel)
 		{
 			// Adds per level: level 10 at 0.1 per level gives 2.
-			base._model.profitsMultiplier = 1f + (float)dynamicModel.level * staticModel.bonus_per_level;
+			_model.profitsMultiplier = 1f + dynamicModel.level * staticModel.bonus_per_level;
 		}
 	}
 }

@@ -5,7 +5,7 @@ namespace Zaltanix.IdleMarket.PremiumResearch.Applicators
 		public override void Apply(PremiumResearchDynamicModel dynamicModel, PremiumResearchStaticModel staticModel)
 		{
 			// Level and bonus are ignored; applying at any level sets the flag.
-			base._model.qualitySeal = true;
+			_model.qualitySeal = true;
 		}
 	}
 }

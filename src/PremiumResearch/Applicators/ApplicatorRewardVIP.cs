@@ -5,7 +5,7 @@ namespace Zaltanix.IdleMarket.PremiumResearch.Applicators
 		public override void Apply(PremiumResearchDynamicModel dynamicModel, PremiumResearchStaticModel staticModel)
 		{
 			// Adds per level: level 5 at 0.2 per level gives 2.
-			base._model.rewardVipMultiplier = 1f + (float)dynamicModel.level * staticModel.bonus_per_level;
+			_model.rewardVipMultiplier = 1f + dynamicModel.level * staticModel.bonus_per_level;
 		}
 	}
 }

@@ -7,7 +7,7 @@ namespace Zaltanix.IdleMarket.PremiumResearch.Applicators
 		public override void Apply(PremiumResearchDynamicModel dynamicModel, PremiumResearchStaticModel staticModel)
 		{
 			// Stored as a factor, not an amount: level 4 at 0.05 gives 0.8.
-			base._model.salaryReduction = 1f - (float)dynamicModel.level * staticModel.bonus_per_level;
+			_model.salaryReduction = 1f - dynamicModel.level * staticModel.bonus_per_level;
 		}
 	}
 }

@@ -7,7 +7,7 @@ namespace Zaltanix.IdleMarket.PremiumResearch.Applicators
 		public override void Apply(PremiumResearchDynamicModel dynamicModel, PremiumResearchStaticModel staticModel)
 		{
 			// Keyed by staticModel.shop. Shops never written read 1.0 through GetCostMultiplier.
-			base._model.shopCostMultiplier[staticModel.shop] = 1f - (float)dynamicModel.level * staticModel.bonus_per_level;
+			_model.shopCostMultiplier[staticModel.shop] = 1f - dynamicModel.level * staticModel.bonus_per_level;
 		}
 	}
 }

@@ -12,16 +12,16 @@ namespace Zaltanix.IdleMarket.PremiumResearch.Applicators
 		public override void Apply(PremiumResearchDynamicModel dynamicModel, PremiumResearchStaticModel staticModel)
 		{
 			// Subtracts per level, unlike earnings: level 2 at 0.1 per level gives 0.8.
-			double num = (double)(1f - (float)dynamicModel.level * staticModel.bonus_per_level);
+			double speedMultiplier = 1f - dynamicModel.level * staticModel.bonus_per_level;
 			// A result of zero or below is logged and dropped, so the shop keeps its previous
 			// multiplier.
-			if (num <= 0.0)
+			if (speedMultiplier <= 0.0)
 			{
 				Debug.LogError("Setting shop speed below 0, this is an error");
 			}
 			else
 			{
-				base._model.shopSpeedMultiplier[staticModel.shop] = num;
+				_model.shopSpeedMultiplier[staticModel.shop] = speedMultiplier;
 				// Visuals refresh only if a market system was injected; the model is updated
 				// either way.
 				if (_marketSystem != null)

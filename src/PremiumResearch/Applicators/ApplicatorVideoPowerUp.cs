@@ -7,7 +7,7 @@ namespace Zaltanix.IdleMarket.PremiumResearch.Applicators
 		public override void Apply(PremiumResearchDynamicModel dynamicModel, PremiumResearchStaticModel staticModel)
 		{
 			// Floored to a whole count: level 5 at 0.3 gives 1.5, stored as 1.
-			base._model.videoPowerUp = Mathf.FloorToInt((float)dynamicModel.level * staticModel.bonus_per_level);
+			_model.videoPowerUp = Mathf.FloorToInt(dynamicModel.level * staticModel.bonus_per_level);
 		}
 	}
 }
