@@ -346,16 +346,16 @@ namespace Zaltanix.IdleMarket.VIP
 
         public void RemovePerson(int id)
         {
-            PeopleVIPController videoController = FindPerson(id);
-            if (videoController == null)
+            PeopleVIPController person = FindPerson(id);
+            if (person == null)
                 return;
 
             // A person without a view stays registered.
-            if (videoController.view == null)
+            if (person.view == null)
                 return;
 
             _persons.Remove(id);
-            _gameplayPool.unloadObject(videoController.view.gameObject);
+            _gameplayPool.unloadObject(person.view.gameObject);
         }
 
         public void ClaimClientReward(PeopleVIPController personController, Vector3 worldOriginPoint)
@@ -413,9 +413,7 @@ namespace Zaltanix.IdleMarket.VIP
             float probabilityOfCash = vipTemplate.cashProbability;
             // Range(0, 100) gives 0 to 99 and the test is <, so cashProbability 30 picks money
             // for 30 of the 100 values.
-            var reward = Random.Range(0, 100) < probabilityOfCash ? PeopleModel.RewardType.Money : PeopleModel.RewardType.Gems;
-
-            return reward;
+            return Random.Range(0, 100) < probabilityOfCash ? PeopleModel.RewardType.Money : PeopleModel.RewardType.Gems;
         }
 
         public void ExitMarket(int id)
@@ -425,8 +423,7 @@ namespace Zaltanix.IdleMarket.VIP
 
         PeopleVIPView CreatePersonView()
         {
-            PeopleVIPView controller = _gameplayPool.Provide<PeopleVIPView>("PeopleVIPView");
-            return controller;
+            return _gameplayPool.Provide<PeopleVIPView>("PeopleVIPView");
         }
         #endregion
 
@@ -455,14 +452,14 @@ namespace Zaltanix.IdleMarket.VIP
 
         public void RemoveCar(int id)
         {
-            CarVIPController videoController = FindCar(id);
-            if (videoController == null)
+            CarVIPController car = FindCar(id);
+            if (car == null)
                 return;
 
             // Removes the passengers with the car.
-            if (videoController.Model != null && videoController.Model.peopleInside != null)
+            if (car.Model != null && car.Model.peopleInside != null)
             {
-                foreach (PeopleController people in videoController.Model.peopleInside)
+                foreach (PeopleController people in car.Model.peopleInside)
                 {
                     RemovePerson(people.GetId());
                 }
@@ -514,8 +511,7 @@ namespace Zaltanix.IdleMarket.VIP
 
         CarVIPView CreateCarView()
         {
-            CarVIPView controller = _gameplayPool.Provide<CarVIPView>("CarVIPView");
-            return controller;
+            return _gameplayPool.Provide<CarVIPView>("CarVIPView");
         }
         #endregion
 
@@ -527,9 +523,8 @@ namespace Zaltanix.IdleMarket.VIP
         public double CalculateMoneyReward(float multiplier)
         {
             var moneyPerSec = MarketSystem.GetModel().TotalProductionPerSecond;
-            var wins = moneyPerSec * multiplier;
 
-            return wins;
+            return moneyPerSec * multiplier;
         }
 
         void AskServerToCalculateGemsRewardAmount(Action<int> onCalculated)
