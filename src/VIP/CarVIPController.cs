@@ -129,7 +129,7 @@ namespace Zaltanix.IdleMarket.VIP
                 var concreteController = personController as PeopleVIPController;
                 if (concreteController != null)
                 {
-                    concreteController.EnablePerson(-2, this);
+                    concreteController.EnablePerson(CarModel.NO_PARKING_SLOT_INDEX, this);
                     concreteController.SpawnClient();
                 }
             }
