@@ -168,7 +168,7 @@ namespace Zaltanix.IdleMarket.VIP
                 return;
             }
 
-            if (UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject())
+            if (EventSystem.current.IsPointerOverGameObject())
             {
                 return;
             }

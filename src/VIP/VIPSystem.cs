@@ -99,13 +99,13 @@ namespace Zaltanix.IdleMarket.VIP
 
         protected VideoAdSystem VideoSystem { get; private set; }
 
-        protected Zaltanix.Frameworks.Assertion.Systems.IAssertionSystem Assert { get; private set; }
+        protected IAssertionSystem Assert { get; private set; }
 
         /// <summary>
         /// Looks up "VIP_&lt;evolution&gt;", then lower evolutions down to 0, then plain "VIP"; may
         /// still return null.
         /// </summary>
-        protected Zaltanix.IdleMarket.Parking.MoneyVans.MoneyVanStaticModel VipTemplate
+        protected Parking.MoneyVans.MoneyVanStaticModel VipTemplate
         {
             get
             {
@@ -547,7 +547,7 @@ namespace Zaltanix.IdleMarket.VIP
         /// </summary>
         static int SelectRandomRewardTier(Parking.MoneyVans.MoneyVanStaticModel vipTemplate)
         {
-            var random = UnityEngine.Random.Range(0, 100);
+            var random = Random.Range(0, 100);
             var probabilityAcc = 0f;
 
             for (int i = 0; i < vipTemplate.probabilities.Length; ++i)
@@ -585,7 +585,7 @@ namespace Zaltanix.IdleMarket.VIP
 
         void SendGemsAddedAnalytic(int gemsAmount)
         {
-            var evt = new ResourceEvent(Core.Analytics.ResourceEvent.EType.Source, "VIDEO", "VIP_CAR",
+            var evt = new ResourceEvent(ResourceEvent.EType.Source, "VIDEO", "VIP_CAR",
                 gemsAmount, "gems");
 
             _analytics.SendEvent(evt);
