@@ -207,11 +207,11 @@ namespace Zaltanix.IdleMarket.Gacha
             if (researchDynamicModel.level >= researchStaticModel.max_level)
             {
                 var backup = _researchesBackup.Get(prizeName);
-                var tokensOwnedBefore = backup != null ? backup.level : 1;
+                var levelBefore = backup != null ? backup.level : 1;
                 var maxResearchLevel = researchStaticModel.max_level;
                 var tokensSpentOnResearch = backup != null ? backup.tokens : 0;
                 var totalTokensNeededForResearch = 0;
-                for (var currentResearchLevel = tokensOwnedBefore; currentResearchLevel < maxResearchLevel; currentResearchLevel++)
+                for (var currentResearchLevel = levelBefore; currentResearchLevel < maxResearchLevel; currentResearchLevel++)
                 {
                     var tokensNeededForCurrentResearchLevel = (int)researchStaticModel.TokensNeeded[currentResearchLevel];
                     totalTokensNeededForResearch += tokensNeededForCurrentResearchLevel;
@@ -249,8 +249,8 @@ namespace Zaltanix.IdleMarket.Gacha
 
         private double ConvertTokensToMoney(int remainingTokens, int tier)
         {
-            var zone = _marketSystem.GetModel();
-            var productionPerMinute = zone.TotalProductionPerMinute;
+            var market = _marketSystem.GetModel();
+            var productionPerMinute = market.TotalProductionPerMinute;
             var multiplier = GetMultiplierForTier(tier);
             return remainingTokens * productionPerMinute * multiplier;
         }
