@@ -51,14 +51,14 @@ namespace Zaltanix.IdleMarket
             _messageBus.UnSubscribe<ClosedVideo>(OnVideoEnd);
         }
 
-        private void OnVideoStart(IMessageBusEvent obj)
+        private void OnVideoStart(IMessageBusEvent eventData)
         {
             // The gameplay pool is purged before pausing, each time a video opens or starts.
             _pool.Purge();
             _gameplaySystem.Pause();
         }
 
-        private void OnVideoEnd(IMessageBusEvent obj)
+        private void OnVideoEnd(IMessageBusEvent eventData)
         {
             _gameplaySystem.Resume();
         }
