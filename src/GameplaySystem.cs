@@ -49,7 +49,7 @@ namespace Zaltanix.IdleMarket
     {
         private Dictionary<string, GeneratorControllerBase> _generatorControllers = new Dictionary<string, GeneratorControllerBase>();
 
-        [HeaderAttribute("References")] [SerializeField] public MarketButton _pauseButton;
+        [Header("References")] [SerializeField] public MarketButton _pauseButton;
 
         [SerializeField] private Camera _gameCamera;
         [SerializeField] private GachaAnimationController _gachaAnimation;
